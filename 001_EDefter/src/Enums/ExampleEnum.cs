@@ -1,0 +1,7 @@
+namespace EDefter.Enums
+{
+    public enum ExampleEnum
+    {
+        ProcessMessage = 1
+    }
+}

@@ -1,0 +1,8 @@
+namespace EDefter.Enums
+{
+    public enum SCH
+    {
+        VALID = 1,
+        INVALID = 0 
+    }
+}

@@ -1,0 +1,8 @@
+namespace EDefter.Enums
+{
+    public enum STATUS
+    {
+        ACTIVE = 1,
+        INACTIVE = 0
+    }
+}

@@ -1,0 +1,119 @@
+using Microsoft.AspNetCore.Http;
+using Newtonsoft.Json;
+using RalraTec;
+using System;
+using System.IO;
+using System.Text;
+using System.Threading.Tasks;
+
+
+namespace EDefter.Middlewares
+{
+    public class ExceptionMiddleware
+    {
+        private readonly RequestDelegate _next;
+        private string RequestPath;
+
+        public ExceptionMiddleware(RequestDelegate next)
+        {
+            _next = next;
+        }
+
+        public async Task InvokeAsync(HttpContext context)
+        {
+            RequestPath = context.Request.Path;
+
+            if (RequestPath.Contains("swagger"))
+            {
+                await _next(context);
+                return;
+            }
+            context.Request.EnableBuffering();
+
+            var originalBodyStream = context.Response.Body;
+
+            try
+            {
+                string requestBodyClear = await FormatRequest(context.Request);
+                if (RequestPath.Contains("api/FileTransfer/UserLogin") || RequestPath.Contains("api/FileTransfer/ChangeUserPass"))
+                {
+                    pLogger.MID("[" + RequestPath + "] Request clear --> [hidden]");
+                }
+                else
+                {
+                    pLogger.MID("[" + RequestPath + "] Request clear --> " + requestBodyClear); 
+                }
+
+                using (var responseBody = new MemoryStream())
+                {
+                    context.Response.Body = responseBody;
+
+                    await _next(context);
+
+                    string responseBodyClear = await FormatResponse(context.Response);
+                    
+                    if(RequestPath.Contains("api/FileTransfer/GetEdefterList") || RequestPath.Contains("api/FileTransfer/GetQueuedLogList"))
+                    {
+                        pLogger.MID("[" + RequestPath + "] Response clear --> " + context.Response.StatusCode); 
+
+                    }
+                    else
+                    {
+                        pLogger.MID("[" + RequestPath + "] Response clear --> " + responseBodyClear); 
+                    }
+
+                    await responseBody.CopyToAsync(originalBodyStream);
+                }
+            }
+            catch (System.Exception ex)
+            {
+                context.Response.Body = originalBodyStream;
+
+                pLogger.EXCEPTION(ex);
+                await HandleExceptionAsync(context, ex);
+            }
+        }
+
+        private async Task<string> FormatRequest(HttpRequest request)
+        {
+            request.EnableRewind();
+
+            var buffer = new byte[Convert.ToInt32(request.ContentLength)];
+            await request.Body.ReadAsync(buffer, 0, buffer.Length).ConfigureAwait(false);
+            string bodyAsText = Encoding.UTF8.GetString(buffer);
+
+            request.Body.Position = 0;
+
+            return bodyAsText ?? "";
+        }
+
+        private async Task<string> FormatResponse(HttpResponse response)
+        {
+            //We need to read the response stream from the beginning...
+            response.Body.Seek(0, SeekOrigin.Begin);
+
+            //...and copy it into a string
+            string text = await new StreamReader(response.Body).ReadToEndAsync();
+
+            //We need to reset the reader for the response so that the client can read it.
+            response.Body.Seek(0, SeekOrigin.Begin);
+
+            //Return the string for the response, including the status code (e.g. 200, 404, 401, etc.)
+
+            
+            return $"{response.StatusCode}: {text}";
+
+        }
+
+        private Task HandleExceptionAsync(HttpContext context, Exception ex)
+        {
+            context.Response.ContentType = "application/json";
+            context.Response.StatusCode = 200;
+
+            var result = Newtonsoft.Json.JsonConvert.SerializeObject(new RalraTec.BaseEntities.ResponseBase { ErrorCode = 1, ErrorDescription = ex.Message, ErrorDescriptionUI = PMT_RETURN_CODES.GENERAL_ERROR.ToString() });
+            pLogger.MID("[" + RequestPath + "] Response clear --> " + result); 
+
+            return context.Response.WriteAsync(result);
+        }
+    }
+}

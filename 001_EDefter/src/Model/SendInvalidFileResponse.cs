@@ -1,0 +1,8 @@
+using RalraTec.BaseEntities;
+
+namespace EDefter.Model
+{
+    public class SendInvalidFileResponse:ResponseBase
+    {
+    }
+}

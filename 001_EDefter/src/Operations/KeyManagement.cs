@@ -1,0 +1,77 @@
+using System.Security.Cryptography;
+
+namespace EDefter.Operations
+{
+    public class KeyManagement
+    {
+
+        public static byte[] RSADecryptData(byte[] dataToDecrypt, RSAParameters key)
+        {
+            using (var RSA = new RSACryptoServiceProvider(2048))
+            {
+                // The 2048 passed to the constructor is replaced by whatever key ImportParameters
+                // loads, so the key size follows the caller's parameters. Not persisting keeps the
+                // imported key out of the machine key store when the provider is disposed.
+                RSA.PersistKeyInCsp = false;
+                RSA.ImportParameters(key);
+
+                // Decryption needs the private part of the key and the same PKCS#1 v1.5 padding
+                // used by RSAEncryptData.
+                byte[] decryptedData = RSA.Decrypt(dataToDecrypt, RSAEncryptionPadding.Pkcs1);
+
+                return decryptedData;
+            }
+        }
+
+        public static byte[] RSAEncryptData(byte[] dataToEncrypt, RSAParameters key)
+        {
+            using (var RSA = new RSACryptoServiceProvider(2048))
+            {
+                RSA.PersistKeyInCsp = false;
+                // Import the RSA Key information. This only needs
+                // toinclude the public key information.
+                RSA.ImportParameters(key);
+
+
+                // PKCS#1 v1.5 padding limits the input to the key size in bytes minus 11, so 245
+                // bytes for a 2048-bit key; anything longer throws.
+                var encryptedData = RSA.Encrypt(dataToEncrypt, RSAEncryptionPadding.Pkcs1);
+
+                return encryptedData;
+            }
+        }
+
+        public static byte[] RSASignData(byte[] dataToSign, RSAParameters key)
+        {
+            using (RSACryptoServiceProvider RSA = new RSACryptoServiceProvider(2048))
+            {
+                RSA.PersistKeyInCsp = false;
+                RSA.ImportParameters(key);
+
+                // Despite the variable name this is the signature, not a hash. It is SHA-1 with
+                // PKCS#1 padding and needs the private key.
+                var dataHash = RSA.SignData(dataToSign, HashAlgorithmName.SHA1, RSASignaturePadding.Pkcs1);
+
+                return dataHash;
+            }
+
+        }
+
+        public static bool RSAVerifyData(byte[] dataToVerify, byte[] signature, RSAParameters key)
+        {
+            using (RSACryptoServiceProvider RSA2 = new RSACryptoServiceProvider(2048))
+            {
+                RSA2.PersistKeyInCsp = false;
+                // Import the RSA Key information. This only needs
+                // toinclude the public key information.
+                RSA2.ImportParameters(key);
+
+                // This must use the same SHA-1 and PKCS#1 choice as RSASignData or every signature
+                // will fail to verify.
+                return RSA2.VerifyData(dataToVerify, signature, HashAlgorithmName.SHA1,RSASignaturePadding.Pkcs1);
+            }
+
+        }
+
+    }
+}

@@ -1,0 +1,7 @@
+namespace EDefter.Request
+{
+    public class RequestCheckIfPathIsValid
+    {
+        public string Path { get; set; }
+    }
+}

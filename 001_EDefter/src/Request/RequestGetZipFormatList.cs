@@ -1,0 +1,10 @@
+namespace EDefter.Request
+{
+    /// <summary>
+    /// Carries no fields.
+    /// </summary>
+    public class RequestGetZipFormatList
+    {
+      
+    }
+}

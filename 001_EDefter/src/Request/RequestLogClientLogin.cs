@@ -1,0 +1,9 @@
+using EDefter.Model;
+
+namespace EDefter.Request
+{
+    public class RequestLogClientLogin
+    {
+        public LoginInfo LoginInfo { get; set; }
+    }
+}

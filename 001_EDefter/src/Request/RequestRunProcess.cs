@@ -1,0 +1,6 @@
+namespace EDefter.Request
+{
+    public class RequestRunProcess
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using RalraTec.BaseEntities;
+
+namespace EDefter.Response
+{
+    public class ResponseChangeUserPass : ResponseBase
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using RalraTec.BaseEntities;
+
+namespace EDefter.Response
+{
+    public class ResponseCheckUser : ResponseBase
+    {
+
+    }
+}

@@ -1,0 +1,16 @@
+namespace EDefterUpdater.DTO
+{
+    public class DirInfo
+    {
+        public string Root { get; set; }
+        public string TempDir { get; set; }
+        public string AppInfoPath { get; set; }
+        public string EdefterDirPath { get; set; }
+        public string EdefterAppDirPath { get; set; }
+        public string UpdateOperationDirPath { get; set; }
+        public string BackUpDestinationPath { get; set; }
+        public string PackagePath { get; set; }
+        public string ServiceName { get; set; }
+        public string ExePath { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace EDefterUpdater.Operations
+{
+    public class DbManagement
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace EDefterUpdater.Request
+{
+    public class RequestGetAppInfo
+    {
+        public bool IsAllowed { get; set; } = true;
+    }
+}

@@ -1,0 +1,8 @@
+using RalraTec.BaseEntities;
+
+namespace EDefterUpdater.Response
+{
+    public class ResponseAddUpdateNotification : ResponseBase
+    {
+    }
+}

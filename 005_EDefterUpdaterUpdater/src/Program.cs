@@ -1,0 +1,92 @@
+using EDefterUpdaterShared.DTO;
+using EdefterUpdaterShared.Helper;
+using EDefterUpdaterUpdater.DTO;
+using EDefterUpdaterUpdater.Operations;
+using EDefterUpdaterUpdater.Request;
+using EDefterUpdaterUpdater.Response;
+using RalraTec;
+using RalraTec.BaseEntities;
+using System;
+using System.IO;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using System.Threading;
+
+namespace EDefterUpdaterUpdater
+{
+    class Program
+    {
+        static void Main(string[] args)
+        {
+            pUtil.FastTCPConfig();
+            ProLogger.StartLogger();
+            Thread.Sleep(100);
+            try
+            {
+                CheckVersion();
+            }
+            catch (Exception e)
+            {
+                pLogger.EXCEPTION(e);
+                throw e;
+            }
+        }
+
+        static void CheckVersion()
+        {
+            pLogger.DEBUG("EDefterUpdaterUpdater started running at: " + DateTime.Now.ToString("dd:MM:yyyy HH:mm:ss"));
+            DirInfo dirInfo = new DirInfo();
+            dirInfo.ServiceName = "e-DefterUpdater";
+            dirInfo.Root = Directory.GetParent(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location)).FullName;
+            dirInfo.TempDir = RuntimeInformation.IsOSPlatform(OSPlatform.Linux)? "/tmp": Path.GetDirectoryName(Path.GetTempPath());
+            dirInfo.AppInfoPath = Path.Combine(dirInfo.Root,"AppInfo.txt");
+            dirInfo.EdefterUpdaterDirPath = Path.Combine(dirInfo.Root,"EDefterUpdater");
+            dirInfo.EdefterDirPath = Path.Combine(dirInfo.Root, "EDefter");
+            dirInfo.UpdateOperationDirPath = Path.Combine(dirInfo.TempDir, "EdefterUpdaterUpdaterOperations");
+            dirInfo.BackUpDestinationPath = Path.Combine(dirInfo.UpdateOperationDirPath, "BACKUP.rar");
+            dirInfo.PackagePath = Path.Combine(dirInfo.UpdateOperationDirPath, "PACKAGE.rar");
+            Directory.CreateDirectory(dirInfo.UpdateOperationDirPath);
+
+            FileInfo package = new FileInfo(dirInfo.PackagePath);
+            FileInfo edefterUpdaterDirToBackUp = new FileInfo(dirInfo.EdefterUpdaterDirPath);
+            int updateStatus = 0;
+            AppInfoDTO appInfo = new AppInfoDTO();
+
+            try
+            {
+                appInfo = FileManagement.GetAppInfo(dirInfo.AppInfoPath);
+
+                ServiceHelper.KillProcess("EDefterUpdater");
+
+                FileHelper.DownloadPacketFromUrl(appInfo.EdefterUpdaterUrl,dirInfo.PackagePath);
+
+                FileHelper.DeleteAllFiles(dirInfo.EdefterUpdaterDirPath);
+
+                FileHelper.ExtractPackage(package, edefterUpdaterDirToBackUp);
+
+                FileHelper.UpdateTxtFile(dirInfo.AppInfoPath, "IsEdefterUpdaterUpdated");
+
+                ServiceHelper.StartService(dirInfo.ServiceName, 10000);
+
+                updateStatus = 1;
+                pLogger.DEBUG("EDefterUpdater has been updated Successfully!");
+            }
+            catch (Exception e)
+            {
+                pLogger.DEBUG("Updating EdefterUpdater Failed");
+                pLogger.EXCEPTION(e);
+                DeleteEdefter(dirInfo);
+            }
+            finally
+            {
+                ServiceManagement.AddUpdateNotification(updateStatus,"EDefterUpdater", appInfo.EdefterUpdaterVersion.ToString());
+            }
+        }
+
+        static void DeleteEdefter(DirInfo dirInfo)
+        {
+            ServiceHelper.KillProcess("Edefter");
+            FileHelper.DeleteAllFiles(dirInfo.EdefterDirPath);
+        }
+}
+}

@@ -1,0 +1,8 @@
+using RalraTec.BaseEntities;
+
+namespace EDefterUpdaterUpdater.Response
+{
+    public class ResponseAddUpdateNotification : ResponseBase
+    {
+    }
+}

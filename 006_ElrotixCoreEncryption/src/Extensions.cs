@@ -1,0 +1,108 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Management;
+using System.Security.Cryptography;
+using System.Text;
+
+namespace Elrotix.Core.Encryption
+{
+    public static class Extensions
+    {
+        public static byte[] ToByteArray(this Stream stream)
+        {
+            using (stream)
+            {
+                using (var memoryStream = new MemoryStream())
+                {
+                    stream.CopyTo(memoryStream);
+
+                    return memoryStream.ToArray();
+                }
+            }
+        }
+
+        public static byte HexToByte(this string hex)
+        {
+            if (hex.Length > 2 || hex.Length <= 0)
+                throw new ArgumentException("hex must be 1 or 2 characters in length");
+            var newByte = byte.Parse(hex, System.Globalization.NumberStyles.HexNumber);
+            return newByte;
+        }
+
+        public static byte[] HexToBytes(this string hexString)
+        {
+            if (hexString == null)
+                return null;
+
+            int length = hexString.Length;
+            if (length % 2 == 1)
+                return null;
+
+            int length2 = length / 2;
+            byte[] array = new byte[length2];
+            try
+            {
+                for (int i = 0; i != length2; i++)
+                {
+                    array[i] = (byte)int.Parse(hexString.Substring(i * 2, 2), System.Globalization.NumberStyles.HexNumber);
+                }
+            }
+            catch (Exception)
+            {
+            }
+            return array;
+        }
+
+        public static string BytesToString(this byte[] bytes)
+        {
+            string str = "";
+            foreach (byte b1 in bytes)
+                str += b1.ToString("x2");
+
+            return str.ToUpper();
+        }
+
+        public static string ManagementObjectSearch(string TableName, string MethodName)
+        {
+            ManagementObjectSearcher Searcher = new ManagementObjectSearcher("Select * from Win32_" + TableName);
+            foreach (ManagementObject mb in Searcher.Get())
+            {
+                try
+                {
+                    return mb[MethodName].ToString();
+                }
+                catch (Exception e)
+                {
+                    return e.Message;
+                }
+            }
+            return "";
+        }
+
+        public static string SHA256_UTF8(this string inputAscii)
+        {
+            string res;
+            try
+            {
+                SHA256Managed crypt = new SHA256Managed();
+
+                byte[] data = Encoding.UTF8.GetBytes(inputAscii);
+                byte[] crypto = crypt.ComputeHash(data, 0, data.Length);
+                res = crypto.BytesToString();
+            }
+            catch (System.InvalidOperationException invEx)
+            {
+                Console.Write("SHA256 InvalidOperationException e : " + invEx.Message);
+                res = "-1";
+            }
+            catch (Exception e)
+            {
+                Console.Write("SHA256 Exception e : " + e.Message);
+                res = "-1";
+            }
+            return res;
+        }
+    }
+}

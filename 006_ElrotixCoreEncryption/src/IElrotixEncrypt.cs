@@ -1,0 +1,9 @@
+namespace Elrotix.Core.Encryption
+{
+    public interface IElrotixEncrypt
+    {
+        bool Encrypt();
+
+        bool Decrypt();
+    }
+}
