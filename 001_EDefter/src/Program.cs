@@ -2,7 +2,7 @@ using EDefter.Operations;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Hosting.WindowsServices;
 using RalraTec;
-using RalraTec.Log;
+using static RalraTec.Log;
 using System;
 using System.Configuration;
 using System.Diagnostics;

@@ -7,7 +7,7 @@ using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json.Serialization;
-using Swashbuckle.AspNetCore.Swagger;
+using Microsoft.OpenApi.Models;
 
 namespace EDefter
 {
@@ -25,8 +25,8 @@ namespace EDefter
         {
             services.AddCors();
             // AddMvc is called twice; the second call adds the JSON options on top of the first.
-            services.AddMvc().SetCompatibilityVersion(CompatibilityVersion.Version_2_1);
-            services.AddMvc().AddJsonOptions(options =>
+            services.AddMvc(options => options.EnableEndpointRouting = false).SetCompatibilityVersion(CompatibilityVersion.Latest);
+            services.AddMvc().AddNewtonsoftJson(options =>
             {
                 // DefaultContractResolver keeps property names exactly as declared in C#, with no
                 // camel-casing.
@@ -35,7 +35,7 @@ namespace EDefter
 
             services.AddSwaggerGen(c =>
             {
-                c.SwaggerDoc("v1", new Info
+                c.SwaggerDoc("v1", new OpenApiInfo
                 {
                     Title = "EDefter",
                     Version = "1.0",

@@ -3,7 +3,7 @@ using Microsoft.AspNetCore;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Hosting.WindowsServices;
 using RalraTec;
-using RalraTec.Log;
+using static RalraTec.Log;
 using System;
 using System.Configuration;
 using System.Diagnostics;

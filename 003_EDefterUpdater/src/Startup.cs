@@ -19,10 +19,10 @@ namespace EDefterUpdater
         public void ConfigureServices(IServiceCollection services)
         {
             services.AddCors();
+            services.AddMvc(options => options.EnableEndpointRouting = false)
+                .SetCompatibilityVersion(Microsoft.AspNetCore.Mvc.CompatibilityVersion.Latest);
             services.AddMvc()
-                .SetCompatibilityVersion(Microsoft.AspNetCore.Mvc.CompatibilityVersion.Version_2_1);
-            services.AddMvc()
-                .AddJsonOptions(options => {
+                .AddNewtonsoftJson(options => {
                 options.SerializerSettings.ContractResolver = new DefaultContractResolver();
                 });
         }

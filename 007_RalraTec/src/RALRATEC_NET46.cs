@@ -74,7 +74,8 @@ namespace RalraTec
             EVENT = 10,
             TRACE = 20,
             DB = 30,
-            ONLY_DESC = 99
+            ONLY_DESC = 99,
+            NORMAL = 100
         };
 
         /// <summary>

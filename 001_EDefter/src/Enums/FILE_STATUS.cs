@@ -8,6 +8,8 @@ namespace EDefter.Enums
         MERKEZ_INFORMED = 3,
         DELETED = 4,
         ADD_TO_QUEUE_ERROR = 5,
-        IN_PROGRESS = 6
+        IN_PROGRESS = 6,
+        FILE_ERROR = 7,
+        MERKEZ_ERROR_HANDLING = 8
     }
 }

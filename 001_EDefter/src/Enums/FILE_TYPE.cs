@@ -5,6 +5,7 @@ namespace EDefter.Enums
         EDEFTER = 0,
         BERAT = 1,
         ONAYLI_BERAT = 2,
-        UNDEFINED = 3
+        UNDEFINED = 3,
+        ONAYLI_BERAT_GIB = 4
     }
 }

@@ -76,7 +76,7 @@ namespace EDefter.Middlewares
 
         private async Task<string> FormatRequest(HttpRequest request)
         {
-            request.EnableRewind();
+            request.EnableBuffering();
 
             var buffer = new byte[Convert.ToInt32(request.ContentLength)];
             await request.Body.ReadAsync(buffer, 0, buffer.Length).ConfigureAwait(false);

@@ -209,9 +209,9 @@ namespace EDefter.Operations
                     }
 
                     var responseCounterSignature = ServiceManagement.CheckCounterSignature(onayliBeratFile.FileName, onayliBeratFile.EdefterInfo.CounterSignature);
-                    if (responseCounterSignature.ErrorCode != (int)ErrorCodes.Success)
+                    if (responseCounterSignature.ErrorCode != (int)ERROR_CODE.SUCCESS)
                     {
-                        if (responseCounterSignature.ErrorCode == (int)ErrorCodes.ControlingCounterSignature)
+                        if (responseCounterSignature.ErrorCode == (int)ERROR_CODE.FILE_DUPLICATE_IN_MERKEZ)
                         {
                             pLogger.ERR("\n", "SendByGroup");
                             pLogger.ERR("Dosya mükerrer ", "SendByGroup");
@@ -511,7 +511,7 @@ namespace EDefter.Operations
         {
             using (EDefterDbContext db = new EDefterDbContext())
             {
-                db.Database.ExecuteSqlCommand($"delete from Config");
+                db.Database.ExecuteSqlRaw($"delete from Config");
 
                 var configList = request.EdefterPathList.Select(a => new Config
                 {
@@ -526,7 +526,7 @@ namespace EDefter.Operations
         static bool CheckIfFileQueued(EDefterDbContext db, FileInfo filePath, out bool isEdefterFileReady)
         {
             var file = db.FileProcess.FirstOrDefault(x => x.FilePath == filePath.FullName && x.ModificationDate == filePath.LastWriteTime && x.FileStatusId != (int)FILE_STATUS.FILE_ERROR);
-            isEdefterFileReady = file?.FileStepId == (int)FILE_STEP.FinishedSuccessfully;
+            isEdefterFileReady = file?.FileStepId == (int)FILE_STEP.File_Sent;
 
             if (file != null)
             {
@@ -674,7 +674,7 @@ namespace EDefter.Operations
                 foreach (var zipFormat in zipFormatList)
                 {
                     string sql = $"Update [ZipFormat] SET IsAllowed = {{0}} Where ZipFormatId = {{1}}";
-                    db.Database.ExecuteSqlCommand(sql, zipFormat.IsAllowed, zipFormat.ZipFormatId);
+                    db.Database.ExecuteSqlRaw(sql, zipFormat.IsAllowed, zipFormat.ZipFormatId);
                 }
             }
         }
@@ -712,7 +712,7 @@ namespace EDefter.Operations
             FileProcess fileProcess = new FileProcess()
             {
                 FilePath = filePath,
-                FileStepId = (int)FILE_STEP.Initialized,
+                FileStepId = (int)FILE_STEP.File_Queued,
                 ModificationDate = modifiedDate,
                 CreationDate = creationDate,
                 InsertionDate = DateTime.Now,
@@ -792,7 +792,7 @@ namespace EDefter.Operations
         internal static void UpdateLastEdeferRequestDate(EDefterDbContext db, DateTime requestDate)
         {
             var sql = $"Update [ConfigSettings] SET LastEdefterRequestDate = {{0}}";
-            db.Database.ExecuteSqlCommand(sql, requestDate);
+            db.Database.ExecuteSqlRaw(sql, requestDate);
         }
 
         internal static void InsertReadyHostEdefterListToDb(EDefterDbContext db, HostEdefterListServerResp hostEdefterList)
@@ -806,7 +806,7 @@ namespace EDefter.Operations
             using (EDefterDbContext db = new EDefterDbContext())
             {
                 string sql = $"Update [User] SET UserPassword = {{0}} Where VKN = {{1}} and UserPassword = {{2}} and StatusId = 1";
-                db.Database.ExecuteSqlCommand(sql, newPassword, userName, userPassword);
+                db.Database.ExecuteSqlRaw(sql, newPassword, userName, userPassword);
             }
         }
 
@@ -970,7 +970,7 @@ namespace EDefter.Operations
             var file = db.FileProcess.FirstOrDefault(x => x.FileId == fileId);
             file.FileStepId = (int)fileStep;
             file.TransferDate = DateTime.Now;
-            file.FileStatusId = (int)STATUS.PASSIVE;
+            file.FileStatusId = (int)STATUS.INACTIVE;
 
             db.SaveChanges();
 

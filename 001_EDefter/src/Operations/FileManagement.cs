@@ -16,10 +16,10 @@ using System.Net;
 using System.Runtime.InteropServices;
 using System.Security.Cryptography;
 using Minio;
+using Minio.DataModel.Args;
 using EDefter.Entities;
 using Edefter.Core.FileOperation;
 using EDefter.Enums;
-using Elrotix.Core.FileOperations;
 using Edefter.Core.FileOperation.Model;
 using System.Text;
 using System.Management;
@@ -113,8 +113,6 @@ namespace EDefter.Operations
                 {
                     pLogger.INFO("File Sending Thread started");
 
-                    var _fileOperation = new FileOperation();
-
                     using (var _db = new EDefterDbContext())
                     {
                         var fileGroupList = DbManagement.GetQueuedFileList(_db).GroupBy(x => x.GroupId).ToList();
@@ -140,8 +138,6 @@ namespace EDefter.Operations
         private static void ProcessFilePipeline(EDefterDbContext _db, List<IGrouping<string, FileProcess>> fileGroupList, ConfigSettings configSettings)
         {
             CheckService();
-
-            var _fileOperation = new FileOperation();
 
             var _edefterFileOperation = new EdefterFileOperation();
 
@@ -238,7 +234,7 @@ namespace EDefter.Operations
 
 
                     stopWatch.Start();
-                    bool isLocked = _fileOperation.IsFileLocked(_sourceFileInfo);
+                    bool isLocked = IsFileLocked(_sourceFileInfo);
                     if (isLocked)
                     {
                         DbManagement.UpdateFileStep(_db, file.FileId, FILE_STEP.File_Locked);
@@ -484,16 +480,16 @@ namespace EDefter.Operations
             try
             {
                 var minio =
-                    new MinioClient(s3Info.EndPoint,
-                                            s3Info.AccessKey,
-                                            s3Info.SecretKey);
-                var found = minio.BucketExistsAsync(bucketName).Result;
+                    new MinioClient().WithEndpoint(s3Info.EndPoint)
+                                     .WithCredentials(s3Info.AccessKey,
+                                                      s3Info.SecretKey).Build();
+                var found = minio.BucketExistsAsync(new BucketExistsArgs().WithBucket(bucketName)).Result;
                 if (!found)
                 {
-                    minio.MakeBucketAsync(bucketName).Wait();
+                    minio.MakeBucketAsync(new MakeBucketArgs().WithBucket(bucketName)).Wait();
                 }
 
-                minio.PutObjectAsync(bucketName, objectName, filePath).Wait();
+                minio.PutObjectAsync(new PutObjectArgs().WithBucket(bucketName).WithObject(objectName).WithFileName(filePath)).Wait();
                 return true;
             }
             catch (Exception ex)

@@ -41,12 +41,12 @@ namespace EDefter.Operations
                 // Any entriesType value not listed here becomes ChartOfAccounts, which MapSchFile
                 // then rejects.
                 EDEFTER_TYPE type = entriesType == "journal"
-                                        ? EDEFTER_TYPE.Journal
+                                        ? EDEFTER_TYPE.Yemviye
                                         : (entriesType == "trialbalance"
-                                            ? EDEFTER_TYPE.TrialBalance
+                                            ? EDEFTER_TYPE.Rapor
                                             : (entriesType == "ledger"
-                                                ? EDEFTER_TYPE.Ledger
-                                                : EDEFTER_TYPE.ChartOfAccounts));
+                                                ? EDEFTER_TYPE.Kebir
+                                                : EDEFTER_TYPE.Other));
 
                 // When the first reference has an empty URI, its own text is used; otherwise the
                 // second reference is taken. Whitespace is stripped so line-wrapped values compare
@@ -220,15 +220,15 @@ namespace EDefter.Operations
             {
                 return Path.Combine(rootPath, EdefterBeratSchFileName);
             }
-            else if (edefterType == EDEFTER_TYPE.Ledger)
+            else if (edefterType == EDEFTER_TYPE.Kebir)
             {
                 return Path.Combine(rootPath, EdefterKebirSchFileName);
             }
-            else if (edefterType == EDEFTER_TYPE.TrialBalance)
+            else if (edefterType == EDEFTER_TYPE.Rapor)
             {
                 return Path.Combine(rootPath, EdefterRaporSchFileName);
             }
-            else if (edefterType == EDEFTER_TYPE.Journal)
+            else if (edefterType == EDEFTER_TYPE.Yemviye)
             {
                 return Path.Combine(rootPath, EdefterYemviyeSchFileName);
             }
