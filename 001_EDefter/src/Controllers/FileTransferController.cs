@@ -144,7 +144,7 @@ namespace EDefter.Controllers
 
             if (responseChangePass.ErrorCode == 0)
             {
-                Operations.DbManagement.UpdateUserPassInClient(_request.UserName, _request.UserPassword, _request.NewUserPassword);
+                Operations.DbManagement.UpdateUserPassInClient(_request.UserName, oldPassword, newPassword);
             }
 
             response.PopulateResp();
