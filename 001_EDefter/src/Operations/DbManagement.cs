@@ -396,7 +396,7 @@ namespace EDefter.Operations
                     throw new Exception($"File count is {fileGroup.Count()}. But it must be three");
                 }
 
-                var eDefter = fileGroup.FirstOrDefault(x => !x.FileName.Split('-')[2].EndsWith("B"));
+                var eDefter = fileGroup.FirstOrDefault(x => !x.FileName.StartsWith("GIB") && !x.FileName.Split('-')[2].EndsWith("B"));
                 var berat = fileGroup.FirstOrDefault(x => x.FileName.Split('-')[2].EndsWith("B"));
                 var onayLiBerat = fileGroup.FirstOrDefault(x => x.FileName.StartsWith("GIB"));
 
