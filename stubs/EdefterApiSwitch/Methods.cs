@@ -121,6 +121,8 @@ namespace EdefterApiSwitch
 
             if (!Store.Sessions.TryGetValue(Field("SessionId"), out var session) || session.AesKey == null)
                 throw new Exception("Unknown session");
+            if (!Store.Devices.ContainsKey((string)session.Request["DeviceId"] ?? ""))
+                throw new Exception("Unknown device");
             var key = Convert.FromHexString(session.AesKey);
             var hashClear = Convert.ToHexString(SHA256.HashData(encrypted));
             if (!hashClear.Equals(Field("HashClear"), StringComparison.OrdinalIgnoreCase))
@@ -134,7 +136,7 @@ namespace EdefterApiSwitch
 
             var compressed = Aes(key, PaddingMode.None).CreateDecryptor().TransformFinalBlock(encrypted, 0, encrypted.Length);
             var length = BitConverter.ToInt64(compressed, 5);
-            using var lzma = new LzmaStream(compressed.Take(5).ToArray(), new MemoryStream(compressed, 13, compressed.Length - 13), compressed.Length - 13, length);
+            using var lzma = new LzmaStream(compressed.Take(5).ToArray(), new MemoryStream(compressed, 13, compressed.Length - 13), -1, length);
             var xml = new MemoryStream();
             lzma.CopyTo(xml);
 
