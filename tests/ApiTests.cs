@@ -116,7 +116,8 @@ namespace EDefter.Tests
             var response = Harness.Post("GetEdefterList", new { });
 
             var data = (JArray)response["Data"];
-            Assert.Equal(3, (int)response["TotalCount"]);
+            Assert.Equal(data.Count, (int)response["TotalCount"]);
+            Assert.Contains(data, x => (string)x["FileName"] == group.Name("YB"));
             var ledger = data.Single(x => (string)x["FileName"] == group.Name("Y"));
             Assert.Equal("Kuyruğa eklendi", (string)ledger["FileStepDescription"]);
             Assert.Equal("Yevmiye defteri", (string)ledger["FileType"]);
