@@ -190,7 +190,8 @@ namespace EDefterUpdater.Operations
             ProcessStartInfo processInfo = new ProcessStartInfo(exePath)
             {
                 UseShellExecute = true,
-                Verb = "runas"
+                // There is no "runas" verb off Windows; .NET refuses any verb but "open" there.
+                Verb = RuntimeInformation.IsOSPlatform(OSPlatform.Windows) ? "runas" : ""
             };
             Process.Start(processInfo);
         }
