@@ -111,7 +111,7 @@ namespace EDefter.Tests
     /// </summary>
     public class LedgerGroup
     {
-        public string Vkn = "1234567890";
+        public string Vkn = "1" + new Random().Next(100000000, 999999999);
         public string Period = "202401";
         public string Part = "000000";
         public string UniqueId = "Y" + Guid.NewGuid().ToString("N").Substring(0, 12).ToUpper();

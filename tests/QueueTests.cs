@@ -55,7 +55,7 @@ namespace EDefter.Tests
             {
                 var ledgerId = files.Single(f => f.FilePath == group.LedgerPath(folder)).FileId;
                 var ledger = db.FileDataPrep.Single(x => x.FileId == ledgerId);
-                Assert.Equal("1234567890", ledger.TaxPayerTaxNo);
+                Assert.Equal(group.Vkn, ledger.TaxPayerTaxNo);
                 Assert.Equal("Örnek Ticaret A.Ş.", ledger.TaxPayerTitle);
                 Assert.Equal("Ayşe Yılmaz SMMM", ledger.AccountantTitle);
                 Assert.Equal(group.UniqueId, ledger.DocumentId);
