@@ -25,7 +25,7 @@ namespace EDefter
         {
             services.AddCors();
             // AddMvc is called twice; the second call adds the JSON options on top of the first.
-            services.AddMvc(options => options.EnableEndpointRouting = false).SetCompatibilityVersion(CompatibilityVersion.Latest);
+            services.AddMvc(options => options.EnableEndpointRouting = false).SetCompatibilityVersion(CompatibilityVersion.Version_2_1);
             services.AddMvc().AddNewtonsoftJson(options =>
             {
                 // DefaultContractResolver keeps property names exactly as declared in C#, with no

@@ -1,3 +1,4 @@
+// Part of the central e-Defter server stand-in (see Program.cs).
 using Newtonsoft.Json.Linq;
 using System.Collections.Generic;
 using System.Linq;
