@@ -55,6 +55,20 @@ namespace EDefter.Tests
         }
 
         [Fact]
+        public void QueuedLogListShowsTheActiveQueueEntries()
+        {
+            var folder = Harness.WatchedFolder();
+            var group = new LedgerGroup { TwoEntries = true }.WriteTo(folder);
+            FileManagement.SendFilesToQueue();
+
+            var response = Harness.Post("GetQueuedLogList", new { });
+
+            var list = (JArray)response["QueueLogList"];
+            Assert.Equal(2, (int)response["TotalCount"]);
+            Assert.Equal("Paket birden fazla dosya içermektedir", (string)list.Single(x => (string)x["FilePath"] == group.LedgerPath(folder))["QueueStep"]);
+        }
+
+        [Fact]
         public void AnExceptionInAnActionComesBackAsErrorCodeOne()
         {
             var response = Harness.Post("UpdateZipFormatList", new { });
