@@ -38,7 +38,7 @@ namespace EDefter.Operations
 
                 var entriesType = doc.SelectSingleNode("//*[local-name() = 'entriesType']")?.InnerText ?? throw new Exception("entriesType filed not found");
 
-                // Any entriesType value not listed here becomes ChartOfAccounts, which MapSchFile
+                // Any entriesType value not listed here becomes Other, which MapSchFile
                 // then rejects.
                 EDEFTER_TYPE type = entriesType == "journal"
                                         ? EDEFTER_TYPE.Yemviye
