@@ -92,8 +92,10 @@ namespace EDefter.Tests
             Assert.Equal(File.ReadAllText("/etc/machine-id").Trim(), (string)Notification("EDefterApp")["MacAddress"]);
         }
 
-        [Fact]
-        public void NewerUpdaterIsReplacedByTheUpdaterUpdater()
+        /// <summary>
+        /// UpdateApp with the built EDefterUpdaterUpdater installed, until it reports its update.
+        /// </summary>
+        private static void UpdateAppThroughTheUpdaterUpdater()
         {
             var updaterUpdater = Path.Combine(Root, "EDefterUpdaterUpdater");
             if (Directory.Exists(updaterUpdater))
@@ -102,7 +104,6 @@ namespace EDefter.Tests
             foreach (var file in Directory.GetFiles(Path.Combine(Repository, "005_EDefterUpdaterUpdater/bin/Debug/net10.0")))
                 File.Copy(file, Path.Combine(updaterUpdater, Path.GetFileName(file)));
             File.Copy(Path.Combine(updaterUpdater, "EDefterUpdaterUpdater"), Path.Combine(updaterUpdater, "EDefterUpdaterUpdater.exe"));
-            Package("EdefterUpdater-3.0.zip", Path.Combine(Repository, "003_EDefterUpdater/bin/Debug/net10.0"));
             var before = Store.UpdateNotifications.Count;
 
             try
@@ -118,6 +119,14 @@ namespace EDefter.Tests
                 foreach (var process in Process.GetProcesses().Where(x => x.ProcessName.StartsWith("EDefterUpdaterU")))
                     process.Kill();
             }
+        }
+
+        [Fact]
+        public void NewerUpdaterIsReplacedByTheUpdaterUpdater()
+        {
+            Package("EdefterUpdater-3.0.zip", Path.Combine(Repository, "003_EDefterUpdater/bin/Debug/net10.0"));
+
+            UpdateAppThroughTheUpdaterUpdater();
 
             Assert.Equal(1, (int)Notification("EDefterUpdater")["UpdateStatusId"]);
             Assert.Equal("3.0", (string)Notification("EDefterUpdater")["AppVersion"]);
@@ -127,7 +136,59 @@ namespace EDefter.Tests
         }
 
         [Fact]
-        public void PackageThatCannotBeDownloadedIsReportedAndEdefterIsEmptied()
+        public void UpdaterPackageThatCannotBeExtractedIsReportedAndTheUpdaterIsRestored()
+        {
+            File.WriteAllText(Path.Combine(Root, "EDefterUpdater", "old.dll"), "old");
+            File.WriteAllText(Path.Combine(Store.PackageFolder, "EdefterUpdater-3.1.zip"), "not a package");
+
+            UpdateAppThroughTheUpdaterUpdater();
+
+            Assert.Equal(0, (int)Notification("EDefterUpdater")["UpdateStatusId"]);
+            Assert.Equal("old", File.ReadAllText(Path.Combine(Root, "EDefterUpdater", "old.dll")));
+            Assert.Equal("Running", Recorded("e-DefterUpdater"));
+            AssertEdefterIsAsItWas();
+        }
+
+        private static void AssertEdefterIsAsItWas()
+        {
+            Assert.Equal("old", File.ReadAllText(Path.Combine(Root, "EDefter", "old.dll")));
+            Assert.Equal("database", File.ReadAllText(Path.Combine(Root, "EDefter", "EDefter.db")));
+        }
+
+        [Fact]
+        public void PackagesThatCannotBeExtractedOrFailTheirHashAreReportedAndRolledBack()
+        {
+            File.WriteAllText(Path.Combine(Store.PackageFolder, "Edefter-9.3.zip"), "not a package");
+            File.WriteAllText(Path.Combine(Store.PackageFolder, "EdefterApp-2.1.zip"), "not a package");
+
+            AppManagement.UpdateApp();
+
+            Assert.Equal(0, (int)Notification("Edefter")["UpdateStatusId"]);
+            Assert.Equal(0, (int)Notification("EDefterApp")["UpdateStatusId"]);
+            Assert.Equal("old", File.ReadAllText(Path.Combine(Root, "EDefterApp", "old.exe")));
+            Assert.Equal("Running", Recorded("e-DefterBildirim"));
+            AssertEdefterIsAsItWas();
+
+            var tampered = Directory.CreateTempSubdirectory().FullName;
+            Directory.CreateDirectory(Path.Combine(tampered, "packages"));
+            ZipFile.CreateFromDirectory(Path.Combine(Repository, "stubs/native"), Path.Combine(tampered, "packages", "Edefter-9.3.zip"));
+            var url = Store.Settings.Url;
+            Store.Settings.Url = new Uri(tampered).AbsoluteUri;
+            try
+            {
+                AppManagement.UpdateApp();
+            }
+            finally
+            {
+                Store.Settings.Url = url;
+            }
+
+            Assert.False(File.Exists(Path.Combine(Root, "EDefter", "CPlusPlus.c")));
+            AssertEdefterIsAsItWas();
+        }
+
+        [Fact]
+        public void PackageThatCannotBeDownloadedIsReportedAndEdefterIsKept()
         {
             Package("Edefter-9.2.zip", Path.Combine(Repository, "stubs/EdefterApiSwitch"));
             var url = Store.Settings.Url;
@@ -143,7 +204,7 @@ namespace EDefter.Tests
 
             Assert.Equal(0, (int)Notification("Edefter")["UpdateStatusId"]);
             Assert.False((bool)AppInfo()["IsEdefterUpdated"]);
-            Assert.Empty(Directory.EnumerateFileSystemEntries(Path.Combine(Root, "EDefter")));
+            AssertEdefterIsAsItWas();
         }
 
         [Fact]

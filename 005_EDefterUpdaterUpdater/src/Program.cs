@@ -54,11 +54,15 @@ namespace EDefterUpdaterUpdater
 
             try
             {
+                FileHelper.TakeBackup(dirInfo.EdefterUpdaterDirPath, dirInfo.BackUpDestinationPath);
+
                 appInfo = FileManagement.GetAppInfo(dirInfo.AppInfoPath);
 
                 ServiceHelper.KillProcess("EDefterUpdater");
 
                 FileHelper.DownloadPacketFromUrl(appInfo.EdefterUpdaterUrl,dirInfo.PackagePath);
+
+                FileHelper.ValidatePackage(dirInfo.PackagePath, appInfo.EdefterUpdaterHash);
 
                 FileHelper.DeleteAllFiles(dirInfo.EdefterUpdaterDirPath);
 
@@ -75,7 +79,9 @@ namespace EDefterUpdaterUpdater
             {
                 pLogger.DEBUG("Updating EdefterUpdater Failed");
                 pLogger.EXCEPTION(e);
-                DeleteEdefter(dirInfo);
+                FileHelper.DeleteAllFiles(dirInfo.EdefterUpdaterDirPath);
+                FileHelper.ExtractPackage(new FileInfo(dirInfo.BackUpDestinationPath), edefterUpdaterDirToBackUp);
+                ServiceHelper.StartService(dirInfo.ServiceName, 10000);
             }
             finally
             {

@@ -106,7 +106,9 @@ namespace EDefterUpdater.Operations
             try
             {
                 ServiceHelper.KillProcess("Edefter");
+                FileHelper.TakeBackup(dirInfo.EdefterDirPath, dirInfo.BackUpDestinationPath);
                 FileHelper.DownloadPacketFromUrl(appInfoObj.EdefterUrl, dirInfo.PackagePath);
+                FileHelper.ValidatePackage(dirInfo.PackagePath, appInfoObj.EdefterHash);
                 FileHelper.DeleteAllFilesExceptDb(dirInfo.EdefterDirPath);
                 FileHelper.ExtractPackage(packageFileInfo, edefterFileInfo);
                 ServiceHelper.StartService(serviceName, 10000);
@@ -118,7 +120,7 @@ namespace EDefterUpdater.Operations
             {
                 pLogger.DEBUG("Updating Edefter Failed");
                 pLogger.EXCEPTION(ex);
-                DeleteEdefter(dirInfo);
+                UpdateRollBack(dirInfo, serviceName);
             }
             finally
             {
@@ -141,6 +143,7 @@ namespace EDefterUpdater.Operations
             try
             {
                 ServiceHelper.KillProcess("EDefterApp");
+                FileHelper.TakeBackup(dirInfo.EdefterAppDirPath, dirInfo.BackUpDestinationPath);
                 FileHelper.DownloadPacketFromUrl(appInfoObj.EdefterAppUrl, dirInfo.PackagePath);
                 FileHelper.DeleteAllFiles(dirInfo.EdefterAppDirPath);
                 FileHelper.ExtractPackage(packageFileInfo, edefterFileInfo);
@@ -152,7 +155,8 @@ namespace EDefterUpdater.Operations
             {
                 pLogger.DEBUG("Updating EdefterApp Failed");
                 pLogger.EXCEPTION(ex);
-                DeleteEdefter(dirInfo);
+                FileHelper.DeleteAllFiles(dirInfo.EdefterAppDirPath);
+                FileHelper.ExtractPackage(new FileInfo(dirInfo.BackUpDestinationPath), edefterFileInfo);
             }
             finally
             {

@@ -168,7 +168,7 @@ namespace EdefterUpdaterShared.Helper
             // matches.
             if (!CalculateFileHash(filePath).Equals(edefterUpdaterHash, StringComparison.CurrentCultureIgnoreCase))
             {
-                throw new Exception("EdefterUpdater package HASH is not valid!");
+                throw new Exception("Package HASH is not valid!");
             }
         }
         public static string CalculateFileHash(string filePath)
