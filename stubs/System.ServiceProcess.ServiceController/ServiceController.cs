@@ -16,7 +16,7 @@ namespace System.ServiceProcess
         Paused = 7
     }
 
-    public class ServiceController
+    public class ServiceController : IDisposable
     {
         public static string RecordFolder = Path.Combine(Path.GetTempPath(), "ServiceController");
 
@@ -37,6 +37,9 @@ namespace System.ServiceProcess
             if (status != desiredStatus.ToString())
                 throw new System.ServiceProcess.TimeoutException("Time out has expired and the operation has not been completed.");
         }
+
+        // The record file is opened only while it is read or written, so there is nothing to release.
+        public void Dispose() { }
 
         private void Record(ServiceControllerStatus status)
         {

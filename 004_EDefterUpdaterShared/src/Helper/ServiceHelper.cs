@@ -12,7 +12,7 @@ namespace EdefterUpdaterShared.Helper
         public static void StartService(string serviceName, int timeoutMilliseconds)
         {
             
-            ServiceController service = new ServiceController(serviceName);
+            using ServiceController service = new ServiceController(serviceName);
             TimeSpan timeout = TimeSpan.FromMilliseconds(timeoutMilliseconds);
 
             service.Start();
@@ -47,7 +47,7 @@ namespace EdefterUpdaterShared.Helper
 
         public static void StopService(string serviceName, int timeoutMilliseconds)
         {
-            ServiceController service = new ServiceController(serviceName);
+            using ServiceController service = new ServiceController(serviceName);
             TimeSpan timeout = TimeSpan.FromMilliseconds(timeoutMilliseconds);
 
             service.Stop();
