@@ -110,9 +110,11 @@ namespace EDefter.Tests
             Store.Settings.Users.Add(new EdefterApiSwitch.User { UserName = vkn, UserPassword = FileManagement.CalculateStringHash("Eski123") });
             Harness.Post("UserLogin", new { VKN = vkn, UserPassword = "Eski123" });
 
+            var refused = Harness.Post("ChangeUserPass", new { UserName = vkn, UserPassword = "yanlis", NewUserPassword = "Yeni456" });
             var change = Harness.Post("ChangeUserPass", new { UserName = vkn, UserPassword = "Eski123", NewUserPassword = "Yeni456" });
             var login = Harness.Post("UserLogin", new { VKN = vkn, UserPassword = "Yeni456" });
 
+            Assert.Equal(1, (int)refused["ErrorCode"]);
             Assert.Equal(0, (int)change["ErrorCode"]);
             Assert.Equal(0, (int)login["ErrorCode"]);
             Assert.Equal(0, (int)login["IsUserFirstLogin"]);

@@ -6,6 +6,7 @@ using EDefter.Operations;
 using Edefter.Core.FileOperation;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using Xunit;
 
@@ -115,6 +116,23 @@ namespace EDefter.Tests
             FileManagement.SendFilesToQueue();
 
             Assert.Equal(2, Files().Count);
+        }
+
+        [Fact]
+        public void LedgerWithoutItsDocumentInfoIsQueuedAsOtherWhileFormatIsNotChecked()
+        {
+            var group = new LedgerGroup().WriteTo(folder);
+            File.Delete(group.LedgerPath(folder));
+            using (var zip = ZipFile.Open(group.LedgerPath(folder), ZipArchiveMode.Create))
+            using (var writer = new StreamWriter(zip.CreateEntry(group.Name("Y") + ".xml").Open()))
+                writer.Write(group.LedgerXml.Replace("gl-cor:entriesType", "gl-cor:entriesComment"));
+
+            FileManagement.SendFilesToQueue();
+
+            var ledger = Files().Single(x => x.FilePath == group.LedgerPath(folder));
+            using var db = new EDefterDbContext();
+            Assert.Equal(EDEFTER_TYPE.Other, db.FileDataPrep.Single(x => x.FileId == ledger.FileId).DokumanTipi);
+            Assert.All(Logs(), x => Assert.Equal((int)FILE_STATUS.QUEUED, x.FileStatusId));
         }
 
         [Fact]

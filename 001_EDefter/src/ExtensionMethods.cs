@@ -49,7 +49,7 @@ namespace EDefter
             // argument.
             var escapedArgs = cmd.Replace("\"", "\\\"");
 
-            var process = new Process()
+            using var process = new Process()
             {
                 StartInfo = new ProcessStartInfo
                 {

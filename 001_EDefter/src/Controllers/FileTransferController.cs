@@ -145,9 +145,14 @@ namespace EDefter.Controllers
             if (responseChangePass.ErrorCode == 0)
             {
                 Operations.DbManagement.UpdateUserPassInClient(_request.UserName, oldPassword, newPassword);
+                response.PopulateResp();
             }
-
-            response.PopulateResp();
+            else
+            {
+                response.ErrorCode = responseChangePass.ErrorCode;
+                response.ErrorDescription = responseChangePass.ErrorDescription;
+                response.ErrorDescriptionUI = responseChangePass.ErrorDescription;
+            }
 
             return response;
         }

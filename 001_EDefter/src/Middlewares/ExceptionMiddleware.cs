@@ -12,7 +12,6 @@ namespace EDefter.Middlewares
     public class ExceptionMiddleware
     {
         private readonly RequestDelegate _next;
-        private string RequestPath;
 
         public ExceptionMiddleware(RequestDelegate next)
         {
@@ -21,7 +20,7 @@ namespace EDefter.Middlewares
 
         public async Task InvokeAsync(HttpContext context)
         {
-            RequestPath = context.Request.Path;
+            string RequestPath = context.Request.Path;
 
             if (RequestPath.Contains("swagger"))
             {
@@ -79,7 +78,7 @@ namespace EDefter.Middlewares
             request.EnableBuffering();
 
             var buffer = new byte[Convert.ToInt32(request.ContentLength)];
-            await request.Body.ReadAsync(buffer, 0, buffer.Length).ConfigureAwait(false);
+            await request.Body.ReadExactlyAsync(buffer, 0, buffer.Length).ConfigureAwait(false);
             string bodyAsText = Encoding.UTF8.GetString(buffer);
 
             request.Body.Position = 0;
@@ -111,7 +110,7 @@ namespace EDefter.Middlewares
             context.Response.StatusCode = 200;
 
             var result = Newtonsoft.Json.JsonConvert.SerializeObject(new RalraTec.BaseEntities.ResponseBase { ErrorCode = 1, ErrorDescription = ex.Message, ErrorDescriptionUI = PMT_RETURN_CODES.GENERAL_ERROR.ToString() });
-            pLogger.MID("[" + RequestPath + "] Response clear --> " + result); 
+            pLogger.MID("[" + context.Request.Path + "] Response clear --> " + result); 
 
             return context.Response.WriteAsync(result);
         }

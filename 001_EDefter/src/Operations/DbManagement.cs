@@ -552,7 +552,7 @@ namespace EDefter.Operations
                 DocumentId = eDefter?.DokumanBilgileri?.TekilNo ?? "NOT FOUND",
                 FileId = fileId,
                 CounterSignature = eDefter?.CounterSignature ?? "NOT FOUND",
-                DokumanTipi = eDefter.DokumanBilgileri.EdefterType,
+                DokumanTipi = eDefter?.DokumanBilgileri?.EdefterType ?? EDEFTER_TYPE.Other,
                 Donem = eDefter?.DokumanBilgileri?.Donemi ?? "NOT FOUND",
                 TekilNo = eDefter?.DokumanBilgileri?.TekilNo ?? "NOT FOUND",
                 OlusturmaTarihi = eDefter?.DokumanBilgileri?.OlusturmaTarihi ?? "NOT FOUND",

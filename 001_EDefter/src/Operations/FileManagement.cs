@@ -503,7 +503,7 @@ namespace EDefter.Operations
 
         private static void TimeLog(TimeSpan ts, string process, string fileName)
         {
-            pLogger.DEBUG(string.Format("File : {0} {1} Elapsed Time: {2:00} hours {3:00} minutes {4:00} seconds {5:0000} milliseconds", fileName, process, ts.Hours, ts.Minutes, ts.Seconds, ts.Milliseconds / 10));
+            pLogger.DEBUG(string.Format("File : {0} {1} Elapsed Time: {2:00} hours {3:00} minutes {4:00} seconds {5:0000} milliseconds", fileName, process, ts.Hours, ts.Minutes, ts.Seconds, ts.Milliseconds));
         }
         private static void StopWatch(string process, Stopwatch stopWatch, string fileName)
         {
@@ -1093,16 +1093,17 @@ namespace EDefter.Operations
         {
             try
             {
-                ManagementObjectSearcher s = new ManagementObjectSearcher("Select * from Win32_" + TableName);
-                foreach (var queryObj in s.Get())
+                using ManagementObjectSearcher s = new ManagementObjectSearcher("Select * from Win32_" + TableName);
+                using ManagementObjectCollection results = s.Get();
+                foreach (var queryObj in results)
                 {
                     try
                     {
                         return queryObj[MethodName].ToString();
                     }
-                    catch (Exception ex)
+                    catch (Exception)
                     {
-                        return ex.Message;
+                        return "";
                     }
                 }
             }

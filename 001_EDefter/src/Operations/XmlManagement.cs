@@ -240,13 +240,9 @@ namespace EDefter.Operations
 
         public static void ValidationEventHandler(object sender, ValidationEventArgs e)
         {
-            XmlSeverityType type = XmlSeverityType.Warning;
-            if (Enum.TryParse<XmlSeverityType>("Error", out type))
+            if (e.Severity == XmlSeverityType.Error)
             {
-                if (type == XmlSeverityType.Error)
-                {
-                    throw new Exception(e.Message);
-                }
+                throw new Exception(e.Message);
             }
         }
 

@@ -13,11 +13,11 @@ namespace Edefter.Core.FileOperation
 
         /// <summary>
         /// Signatures match after trimming outer whitespace only; the comparison is ordinal and
-        /// case sensitive, and a null argument throws.
+        /// case sensitive, and a missing signature, left by a file that could not be read, matches none.
         /// </summary>
         public bool CrossValidation(string EdefterSignatureInEdefter, string EdefterSignatureInOnayliBerat)
         {
-            return EdefterSignatureInEdefter.Trim() == EdefterSignatureInOnayliBerat.Trim();
+            return EdefterSignatureInEdefter != null && EdefterSignatureInEdefter.Trim() == EdefterSignatureInOnayliBerat?.Trim();
         }
 
         private bool CheckExtractedFilesNames(List<string> extractedFilePathList)
