@@ -51,6 +51,7 @@ namespace Elrotix.Core.Encryption
             }
             catch (Exception)
             {
+                return null;
             }
             return array;
         }
@@ -66,16 +67,17 @@ namespace Elrotix.Core.Encryption
 
         public static string ManagementObjectSearch(string TableName, string MethodName)
         {
-            ManagementObjectSearcher Searcher = new ManagementObjectSearcher("Select * from Win32_" + TableName);
-            foreach (ManagementObject mb in Searcher.Get())
+            using ManagementObjectSearcher Searcher = new ManagementObjectSearcher("Select * from Win32_" + TableName);
+            using ManagementObjectCollection Results = Searcher.Get();
+            foreach (ManagementObject mb in Results)
             {
                 try
                 {
                     return mb[MethodName].ToString();
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
-                    return e.Message;
+                    return "";
                 }
             }
             return "";

@@ -201,9 +201,9 @@ namespace RalraTec
                 sMessage = "";
                 while ((i++) < j)
                 {
-                    if (DictionaryMqPop.ContainsKey(iThrId))
+                    lock (MsgQueueLock)
                     {
-                        lock (MsgQueueLock)
+                        if (DictionaryMqPop.ContainsKey(iThrId))
                         {
                             sMessage = DictionaryMqPop[iThrId];
                             DictionaryMqPop.Remove(iThrId);

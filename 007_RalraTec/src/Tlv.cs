@@ -150,10 +150,14 @@ namespace RalraTec
                 index = index + 2;
                 if ((tagByte & 31) == 31)
                 {
-                    Tag = Tag + TLV.Substring(index, 2);
+                    // Each following tag byte with its high bit set is followed by one more.
+                    do
+                    {
+                        Tag = Tag + TLV.Substring(index, 2);
 
-                    tagByte = HexToByte(TLV.Substring(index, 2));
-                    index = index + 2;
+                        tagByte = HexToByte(TLV.Substring(index, 2));
+                        index = index + 2;
+                    } while ((tagByte & 128) == 128);
                 }
                 tagByte = HexToByte(TLV.Substring(index, 2));
 

@@ -115,8 +115,8 @@ namespace RalraTec
                 char ab1 = loSB[i];
                 if (ab1 > 255)
                 {
-                    ab2 = (byte)ab1;
-                    retVal += ab2.ToString("00");
+                    ab2 = CodePagesEncodingProvider.Instance.GetEncoding("ISO-8859-9").GetBytes(new[] { ab1 })[0];
+                    retVal += ab2.ToString("X2");
                 }
                 else
                 {
@@ -443,7 +443,7 @@ namespace RalraTec
             }
             catch (Exception)
             {
-
+                return null;
             }
             return retVal;
         }

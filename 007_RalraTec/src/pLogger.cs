@@ -71,7 +71,7 @@ namespace RalraTec {
 
                 // The file is opened in append mode for each call and closed again, so no handle
                 // stays open between writes.
-                TextWriter tw = new StreamWriter(sFileName, true);
+                using TextWriter tw = new StreamWriter(sFileName, true);
                 tw.Write(sData);
                 tw.Flush();
                 tw.Close();
@@ -170,13 +170,17 @@ namespace RalraTec {
         /// </summary>
         private static void Append(int iThrId, ref ConcurrentDictionary<int, string> Dictionary, string log) {
             try {
-                if (!Dictionary.ContainsKey(iThrId)) Dictionary.TryAdd(iThrId, "");
-                // This trim happens only when new text is appended, so one large log string can
-                // still push a buffer past the limit.
-                if (Dictionary[iThrId].Length >= SIZE.K64 * 10) { // clear ..
-                    Dictionary[iThrId] = Dictionary[iThrId].Substring(SIZE.K64 * 2);
+                // The read-modify-write below runs under LogQueueLock, like the worker's drain, so
+                // appends from pool tasks and other threads are neither lost nor repeated.
+                lock (LogQueueLock) {
+                    if (!Dictionary.ContainsKey(iThrId)) Dictionary.TryAdd(iThrId, "");
+                    // This trim happens only when new text is appended, so one large log string can
+                    // still push a buffer past the limit.
+                    if (Dictionary[iThrId].Length >= SIZE.K64 * 10) { // clear ..
+                        Dictionary[iThrId] = Dictionary[iThrId].Substring(SIZE.K64 * 2);
+                    }
+                    Dictionary[iThrId] += log;
                 }
-                Dictionary[iThrId] += log;
             } catch (Exception e) { Console.WriteLine("[FLUSH] Exception: " + e.Message); }
         }
         public static void INF (string dsc,
@@ -318,7 +322,7 @@ namespace RalraTec {
                     // Once a thread has more than SIZE.K04 characters pending, its file text is
                     // queued even for types that do not flush. Without this, FILE and CONSOLE_FILE
                     // text would wait until a later flush or REMOVE.
-                    if (DictionaryThread[iThrId].Length > SIZE.K04) FLUSH(iThrId);
+                    if (DictionaryThread.ContainsKey(iThrId) && DictionaryThread[iThrId].Length > SIZE.K04) FLUSH(iThrId);
                 }
             }
             catch (Exception e) {
@@ -377,7 +381,7 @@ namespace RalraTec {
                     }
                 }
                 lock (LogQueueLock) { 
-                    if (DictionaryThread[iThrId].Length > SIZE.K04) FLUSH(iThrId);
+                    if (DictionaryThread.ContainsKey(iThrId) && DictionaryThread[iThrId].Length > SIZE.K04) FLUSH(iThrId);
                 }
             }
             catch (Exception e) {

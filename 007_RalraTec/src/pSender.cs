@@ -97,7 +97,7 @@ namespace RalraTec
                 // A fresh GUID on every call, so a retry by the caller is sent as a separate
                 // message.
                 _smsobject.uniqueId = Guid.NewGuid().ToString();
-                HttpClient client = new HttpClient();
+                using HttpClient client = new HttpClient();
                 client.BaseAddress = new Uri(pUtil.GetConfigStr("SolvaBexURL", ""));
                 client.DefaultRequestHeaders.Accept.Clear();
                 client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
@@ -126,7 +126,7 @@ namespace RalraTec
         {
             try
             {
-                HttpClient client = new HttpClient();
+                using HttpClient client = new HttpClient();
                 client.BaseAddress = new Uri(pUtil.GetConfigStr("SolvaBexURL", ""));
                 client.DefaultRequestHeaders.Accept.Clear();
                 client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
@@ -193,6 +193,7 @@ namespace RalraTec
                 try
                 { statusCode = (ex.Response as HttpWebResponse).StatusCode; }
                 catch { statusCode = HttpStatusCode.RequestTimeout; }
+                ex.Response?.Dispose();
             }
             catch (Exception ex)
             {
@@ -219,9 +220,9 @@ namespace RalraTec
                 httpRequest = WebRequest.Create(url) as HttpWebRequest;
                 httpRequest.Proxy = null;
                 httpRequest.Method = method;
+                httpRequest.Timeout = timeout;
                 if (method == "POST")
                 {
-                    httpRequest.Timeout = timeout;
                     if (!String.IsNullOrEmpty(contentType))
                         httpRequest.ContentType = contentType;
                     httpRequest.ContentLength = postData.Length;
@@ -244,6 +245,7 @@ namespace RalraTec
                 try
                 { statusCode = (ex.Response as HttpWebResponse).StatusCode; }
                 catch { statusCode = HttpStatusCode.RequestTimeout; }
+                ex.Response?.Dispose();
             }
             catch (Exception ex)
             {
@@ -303,7 +305,7 @@ namespace RalraTec
                 // data is inserted without quotes, so it must already be valid JSON (an object,
                 // array, quoted string or number). ClientId and Type are inserted raw, so a quote
                 // character in them breaks the payload.
-                string json = "{\"to\":\"" + ClientId + "\",\"data\":{\"pushType\":\"troyHCE\",\"Header\":\"TROYHCE\",\"Type\":\"" + Type + "\",\"Message\":" + data + ",\"android\":{\"priority\":\"high\"},\"webpush\": { \"headers \": {\"Urgency\": \"high\"}}}}";
+                string json = "{\"to\":\"" + ClientId + "\",\"data\":{\"pushType\":\"troyHCE\",\"Header\":\"TROYHCE\",\"Type\":\"" + Type + "\",\"Message\":" + data + "},\"android\":{\"priority\":\"high\"},\"webpush\": { \"headers\": {\"Urgency\": \"high\"}}}";
                 pLogger.DBG("Firebase Massage: " + json, "sendNotification", Log.LogType.CONSOLE_FILE_FLUSH);
                 streamWriter.Write(json);
                 streamWriter.Flush();

@@ -270,9 +270,9 @@ namespace RalraTec
                 httpRequest = WebRequest.Create(url) as HttpWebRequest;
                 httpRequest.Proxy = null;
                 httpRequest.Method = method;
+                httpRequest.Timeout = timeout;
                 if (method == "POST")
                 {
-                    httpRequest.Timeout = timeout;
                     if (!String.IsNullOrEmpty(contentType))
                         httpRequest.ContentType = contentType;
                     httpRequest.ContentLength = postData.Length;
@@ -295,6 +295,7 @@ namespace RalraTec
                 try
                 { statusCode = (ex.Response as HttpWebResponse).StatusCode; }
                 catch { statusCode = HttpStatusCode.RequestTimeout; }
+                ex.Response?.Dispose();
             }
             catch (Exception ex)
             {
@@ -316,22 +317,20 @@ namespace RalraTec
             return Convert.ToDecimal(_moneyWithKurus) / 100;
         }
         /// <summary>
-        /// Separators are stripped from the culture-formatted text, so the digits depend on the
-        /// decimal scale after rounding. For example, 12.34 becomes 1234.00 after *100, and the
-        /// result is "123400".
+        /// The amount times 100, rounded to whole minor units. For example, 12.34 becomes "1234".
         /// </summary>
         public static string DecimalToKurus(decimal _money)
         {
-            return Decimal.Round(_money * 100, 2).ToString().Replace(".", "").Replace(",", "");
+            return Decimal.Round(_money * 100, 0).ToString().Replace(".", "").Replace(",", "");
         }
 
         /// <summary>
-        /// The result keeps the input's scale. For example, 12.3 gives "123" and 12.30 gives
-        /// "1230"; the digit count is not fixed.
+        /// The amount is written with two fraction digits before the separator is stripped. For
+        /// example, 12.3 and 12.30 both give "1230".
         /// </summary>
         public static string DecimalToKurusString(decimal _money)
         {
-            return Decimal.Round(_money, 2).ToString().Replace(".", "").Replace(",", "");
+            return Decimal.Round(_money, 2).ToString("0.00").Replace(".", "").Replace(",", "");
 
         }
 
@@ -414,6 +413,7 @@ namespace RalraTec
                 try
                 { statusCode = (ex.Response as HttpWebResponse).StatusCode; }
                 catch { statusCode = HttpStatusCode.RequestTimeout; }
+                ex.Response?.Dispose();
             }
             catch (Exception ex)
             {
@@ -433,7 +433,7 @@ namespace RalraTec
 
         public static string FixPathSlashes(string url)
         {
-            string strUrl = Regex.Replace(url, @"([^:][/|\\]\s*[/|\\]+|\\)", @"/");
+            string strUrl = Regex.Replace(url, @"((?<=[^:])[/|\\]\s*[/|\\]+|\\)", @"/");
             strUrl = strUrl.Trim(new char[] { '/', '\\', ' ', '\n' });
             return strUrl;
         }

@@ -54,11 +54,11 @@ namespace RalraTec
 
 
                 if (sTmpData == "A" || sTmpData == "B" || sTmpData == "C" || sTmpData == "D" || sTmpData == "E" || sTmpData == "F")
-                    sTemp2 += sTmpData;
+                    sTemp2 += (sTmpData[0] - 'A').ToString();
                 else
                     sFormatData += sTmpData;
             }
-            ///Take the first 4 Hexadecimal characters of X2 as the PVV. If there are less than 4 hexadecimal characters in X2, then truncate the decimalised characters from X4 up to the required number of hexadecimal characters and take them as the PVV.
+            ///Take the first 4 decimal digits of X2 as the PVV. If there are less than 4 decimal digits in X2, then decimalise its letters A-F (A=0 ... F=5) in order and take them up to the required number of digits.
             sPVV = (sFormatData + sTemp2).Substring(0, 4);
 
             return sPVV;
@@ -92,12 +92,14 @@ namespace RalraTec
             //sTemp2 DES using sKeyA to sTemp3
             sTemp3 = oDes.DES(sTemp2, sKeyA, scDes.EncryptionType.ENCRYPTION);
 
+            //sTemp is reused to collect the decimalised letters of sTemp3
+            sTemp = "";
             for (int i = 0; i < sTemp3.Length; i++)
             {
                 sTmpData = sTemp3.Substring(i, 1);
 
                 if (sTmpData == "A" || sTmpData == "B" || sTmpData == "C" || sTmpData == "D" || sTmpData == "E" || sTmpData == "F")
-                    sTemp += sTmpData;
+                    sTemp += (sTmpData[0] - 'A').ToString();
                 else
                     sFormatData += sTmpData;
             }
@@ -187,7 +189,7 @@ namespace RalraTec
                 sTempData = Data.Substring(i * DES_KEY_LENGTH_DOUBLE, DES_KEY_LENGTH_DOUBLE);
                 GetXOR(sRetStr, sTempData, 8, ref sTempStr);
 
-                sRetStr = TripleDES(sTempStr, IMacKey, scDes.EncryptionType.ENCRYPTION, System.Security.Cryptography.CipherMode.CBC);
+                sRetStr = DES(sTempStr, IMacKey.Substring(0, DES_KEY_LENGTH_DOUBLE), scDes.EncryptionType.ENCRYPTION);
             }
 
             r = DES(sRetStr, IMacKey.Substring(DES_KEY_LENGTH_DOUBLE, DES_KEY_LENGTH_DOUBLE), scDes.EncryptionType.DECRYPTION);
@@ -486,15 +488,15 @@ namespace RalraTec
 
                 Array.Copy(pConvertor.HexToBytes(MyStr), 0, SourceData1, 8, 8);
 
-                System.Security.Cryptography.DES myRD = new System.Security.Cryptography.DESCryptoServiceProvider();
+                using System.Security.Cryptography.DES myRD = new System.Security.Cryptography.DESCryptoServiceProvider();
 
-                System.IO.MemoryStream CryptFromStream = new System.IO.MemoryStream(SourceData1, 0, DES_KEY_LENGTH_DOUBLE);
+                using System.IO.MemoryStream CryptFromStream = new System.IO.MemoryStream(SourceData1, 0, DES_KEY_LENGTH_DOUBLE);
 
-                ICryptoTransform encryptorT = myRD.CreateDecryptor(KeyData, ZeroBytes);
+                using ICryptoTransform encryptorT = myRD.CreateDecryptor(KeyData, ZeroBytes);
 
                 Byte[] FromArray = new byte[8];
 
-                System.Security.Cryptography.CryptoStream stream = new CryptoStream(CryptFromStream, encryptorT, CryptoStreamMode.Read);
+                using System.Security.Cryptography.CryptoStream stream = new CryptoStream(CryptFromStream, encryptorT, CryptoStreamMode.Read);
 
                 int n = stream.Read(FromArray, 0, 8);
 

@@ -48,9 +48,9 @@ namespace EDefter.Operations
                 RSA.PersistKeyInCsp = false;
                 RSA.ImportParameters(key);
 
-                // Despite the variable name this is the signature, not a hash. It is SHA-1 with
+                // Despite the variable name this is the signature, not a hash. It is SHA-256 with
                 // PKCS#1 padding and needs the private key.
-                var dataHash = RSA.SignData(dataToSign, HashAlgorithmName.SHA1, RSASignaturePadding.Pkcs1);
+                var dataHash = RSA.SignData(dataToSign, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
 
                 return dataHash;
             }
@@ -66,9 +66,9 @@ namespace EDefter.Operations
                 // toinclude the public key information.
                 RSA2.ImportParameters(key);
 
-                // This must use the same SHA-1 and PKCS#1 choice as RSASignData or every signature
+                // This must use the same SHA-256 and PKCS#1 choice as RSASignData or every signature
                 // will fail to verify.
-                return RSA2.VerifyData(dataToVerify, signature, HashAlgorithmName.SHA1,RSASignaturePadding.Pkcs1);
+                return RSA2.VerifyData(dataToVerify, signature, HashAlgorithmName.SHA256,RSASignaturePadding.Pkcs1);
             }
 
         }

@@ -26,7 +26,7 @@ namespace Elrotix.Core.Encryption.AES
         public override bool Encrypt()
         {
             byte[] sourceBytes = File.ReadAllBytes(sourceFileInfo.FullName);
-            RijndaelManaged aesEncryption = new RijndaelManaged();
+            using RijndaelManaged aesEncryption = new RijndaelManaged();
             aesEncryption.KeySize = key.Length * 4;
             aesEncryption.BlockSize = 128;
             aesEncryption.Padding = paddingMode;
@@ -54,10 +54,9 @@ namespace Elrotix.Core.Encryption.AES
 
             Array.Copy(sourceBytes, sourceBytesNew, sourceBytes.Length); //sourceBytes를 sourceBytesNew 0번째부터 복사해준다.
 
-            byte[] destBytes = new byte[sourceBytesNew.Length];
-            MemoryStream memoryStream = new MemoryStream(destBytes);
+            MemoryStream memoryStream = new MemoryStream();
 
-            CryptoStream cryptoStream = new CryptoStream(memoryStream, aesEncryption.CreateEncryptor(), CryptoStreamMode.Write);
+            using CryptoStream cryptoStream = new CryptoStream(memoryStream, aesEncryption.CreateEncryptor(), CryptoStreamMode.Write);
 
             byte[] buffer = new byte[1048576];  //buffer size need not be equal to stream size
 
@@ -70,6 +69,8 @@ namespace Elrotix.Core.Encryption.AES
                 left -= size;
             }
 
+            cryptoStream.FlushFinalBlock();
+            byte[] destBytes = memoryStream.ToArray();
             memoryStream.Close();
 
             using (FileStream fileStream = new FileStream(destFileInfo.FullName, FileMode.Create, FileAccess.Write))
@@ -89,8 +90,8 @@ namespace Elrotix.Core.Encryption.AES
             aesEncryption.BlockSize = 128;
             aesEncryption.Key = key.HexToBytes();
             aesEncryption.IV = iv.HexToBytes();
-            aesEncryption.Padding = PaddingMode.Zeros;
-            aesEncryption.Mode = CipherMode.CBC;
+            aesEncryption.Padding = paddingMode;
+            aesEncryption.Mode = cipherMode;
 
             MemoryStream memoryStream = new MemoryStream(sourceBytes);
             CryptoStream cryptoStreamDecrypto = new CryptoStream(memoryStream, aesEncryption.CreateDecryptor(), CryptoStreamMode.Read);
@@ -100,8 +101,9 @@ namespace Elrotix.Core.Encryption.AES
             int left = destBytes.Length, position = 0;
             while (left > 0)
             {
-                int size = left > buffer.Length ? buffer.Length : left;
-                cryptoStreamDecrypto.Read(destBytes, position, size);
+                int size = cryptoStreamDecrypto.Read(destBytes, position, left > buffer.Length ? buffer.Length : left);
+                if (size == 0)
+                    break;
                 position += size;
                 left -= size;
             }
@@ -110,7 +112,7 @@ namespace Elrotix.Core.Encryption.AES
 
             using (FileStream fileStream = new FileStream(destFileInfo.FullName, FileMode.Create, FileAccess.Write))
             {
-                fileStream.Write(destBytes, 0, destBytes.Length);
+                fileStream.Write(destBytes, 0, position);
                 return true;
             }
         }

@@ -25,6 +25,10 @@ namespace Elrotix.Core.Encryption.RSA
             try
             {
                 RalraTec.scRsa.CPlusPlusRsaKeyGen(Bits, result.sbModulus, result.sbExponent, result.sbPriExponent, result.sbPrimeP, result.sbPrimeQ, result.sbDP, result.sbDQ, result.sbQP, ref code, result.sbRetDesc);
+                if (code != 0)
+                {
+                    throw new Exception(result.sbRetDesc.ToString());
+                }
                 return result;
             }
             catch (Exception e)

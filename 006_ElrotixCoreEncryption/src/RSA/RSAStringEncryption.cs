@@ -31,7 +31,7 @@ namespace Elrotix.Core.Encryption.RSA
             {
                 RalraTec.scRsa.CPlusPlusRsaCryptoService(nMode, rsaResult.sbModulus, rsaResult.sbExponent, rsaResult.sbPriExponent, rsaResult.sbPrimeP, rsaResult.sbPrimeQ, sourceText, result, ref code, rsaResult.sbRetDesc);
                 this.output = result;
-                return true;
+                return code == 0;
             }
             catch (Exception e)
             {
@@ -50,7 +50,7 @@ namespace Elrotix.Core.Encryption.RSA
             {
                 RalraTec.scRsa.CPlusPlusRsaCryptoService(nMode, rsaResult.sbModulus, rsaResult.sbExponent, rsaResult.sbPriExponent, rsaResult.sbPrimeP, rsaResult.sbPrimeQ, sourceText, result, ref code, rsaResult.sbRetDesc);
                 this.output = result;
-                return true;
+                return code == 0;
             }
             catch (Exception e)
             {
@@ -69,7 +69,7 @@ namespace Elrotix.Core.Encryption.RSA
             {
                 RalraTec.scRsa.CPlusPlusRsaCryptoService(nMode, rsaResult.sbModulus, rsaResult.sbExponent, rsaResult.sbPriExponent, rsaResult.sbPrimeP, rsaResult.sbPrimeQ, sourceText, result, ref code, rsaResult.sbRetDesc);
                 this.output = result;
-                return true;
+                return code == 0;
             }
             catch (Exception e)
             {
@@ -89,7 +89,7 @@ namespace Elrotix.Core.Encryption.RSA
                 RalraTec.scRsa.CPlusPlusRsaCryptoService(nMode, rsaResult.sbModulus, rsaResult.sbExponent, rsaResult.sbPriExponent, rsaResult.sbPrimeP, rsaResult.sbPrimeQ, sourceText, result, ref code, rsaResult.sbRetDesc);
 
                 this.output = result;
-                return true;
+                return code == 0;
             }
             catch (Exception e)
             {
