@@ -105,8 +105,8 @@ namespace EDefterUpdater.Operations
             FileInfo edefterFileInfo = new FileInfo(dirInfo.EdefterDirPath);
             try
             {
-                ServiceHelper.KillProcess("Edefter");
                 FileHelper.TakeBackup(dirInfo.EdefterDirPath, dirInfo.BackUpDestinationPath);
+                ServiceHelper.KillProcess("Edefter");
                 FileHelper.DownloadPacketFromUrl(appInfoObj.EdefterUrl, dirInfo.PackagePath);
                 FileHelper.ValidatePackage(dirInfo.PackagePath, appInfoObj.EdefterHash);
                 FileHelper.DeleteAllFilesExceptDb(dirInfo.EdefterDirPath);
@@ -142,8 +142,8 @@ namespace EDefterUpdater.Operations
             int isUpdateSuccess = 0;
             try
             {
-                ServiceHelper.KillProcess("EDefterApp");
                 FileHelper.TakeBackup(dirInfo.EdefterAppDirPath, dirInfo.BackUpDestinationPath);
+                ServiceHelper.KillProcess("EDefterApp");
                 FileHelper.DownloadPacketFromUrl(appInfoObj.EdefterAppUrl, dirInfo.PackagePath);
                 FileHelper.DeleteAllFiles(dirInfo.EdefterAppDirPath);
                 FileHelper.ExtractPackage(packageFileInfo, edefterFileInfo);
