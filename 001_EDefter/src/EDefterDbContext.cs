@@ -33,10 +33,10 @@ namespace EDefter
                 // directory, so it stays the same whichever directory the process starts from.
                 var path = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);
                 var connString = ConfigurationManager.AppSettings["ConnStr"];
-                string tempConnStr = "Data Source=" + path + "/" + connString;
+                string connectionString = "Data Source=" + path + "/" + connString;
                 // Logs the full connection string at debug level.
-                pLogger.DEBUG("Connection string: " + tempConnStr);
-                optionsBuilder.UseSqlite(tempConnStr);
+                pLogger.DEBUG("Connection string: " + connectionString);
+                optionsBuilder.UseSqlite(connectionString);
             }
         }
     }

@@ -32,7 +32,7 @@ namespace EDefter.Controllers
         }
 
         [HttpPost("CheckIfPathIsValid")]
-        public ResponseCheckIfPathIsValid CheckIfDirExist(RequestCheckIfPathIsValid _request)
+        public ResponseCheckIfPathIsValid CheckIfPathIsValid(RequestCheckIfPathIsValid _request)
         {
             ResponseCheckIfPathIsValid response = new ResponseCheckIfPathIsValid();
 

@@ -20,9 +20,9 @@ namespace EDefter.Middlewares
 
         public async Task InvokeAsync(HttpContext context)
         {
-            string RequestPath = context.Request.Path;
+            string requestPath = context.Request.Path;
 
-            if (RequestPath.Contains("swagger"))
+            if (requestPath.Contains("swagger"))
             {
                 await _next(context);
                 return;
@@ -34,13 +34,13 @@ namespace EDefter.Middlewares
             try
             {
                 string requestBodyClear = await FormatRequest(context.Request);
-                if (RequestPath.Contains("api/FileTransfer/UserLogin") || RequestPath.Contains("api/FileTransfer/ChangeUserPass"))
+                if (requestPath.Contains("api/FileTransfer/UserLogin") || requestPath.Contains("api/FileTransfer/ChangeUserPass"))
                 {
-                    pLogger.MID("[" + RequestPath + "] Request clear --> [hidden]");
+                    pLogger.MID("[" + requestPath + "] Request clear --> [hidden]");
                 }
                 else
                 {
-                    pLogger.MID("[" + RequestPath + "] Request clear --> " + requestBodyClear); 
+                    pLogger.MID("[" + requestPath + "] Request clear --> " + requestBodyClear); 
                 }
 
                 using (var responseBody = new MemoryStream())
@@ -51,14 +51,14 @@ namespace EDefter.Middlewares
 
                     string responseBodyClear = await FormatResponse(context.Response);
                     
-                    if(RequestPath.Contains("api/FileTransfer/GetEdefterList") || RequestPath.Contains("api/FileTransfer/GetQueuedLogList"))
+                    if(requestPath.Contains("api/FileTransfer/GetEdefterList") || requestPath.Contains("api/FileTransfer/GetQueuedLogList"))
                     {
-                        pLogger.MID("[" + RequestPath + "] Response clear --> " + context.Response.StatusCode); 
+                        pLogger.MID("[" + requestPath + "] Response clear --> " + context.Response.StatusCode); 
 
                     }
                     else
                     {
-                        pLogger.MID("[" + RequestPath + "] Response clear --> " + responseBodyClear); 
+                        pLogger.MID("[" + requestPath + "] Response clear --> " + responseBodyClear); 
                     }
 
                     await responseBody.CopyToAsync(originalBodyStream);

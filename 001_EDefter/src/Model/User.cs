@@ -7,8 +7,7 @@ namespace EDefter.Model
     public class User
     {
         public int UserId { get; set; }
-        [Column("VKN")]
-        public string MacAddress { get; set; }
+        public string VKN { get; set; }
         public string UserPassword { get; set; }
         public int LoginCount { get; set; }
         public int? StatusId { get; set; } = 1;

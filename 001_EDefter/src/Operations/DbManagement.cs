@@ -52,9 +52,9 @@ namespace EDefter.Operations
             }
         }
 
-        private static void SendByGroup(EDefterDbContext db, string basePath, EdefterFileOperation edefterFileOperation, EDefterModel eDefterInfo, List<IGrouping<string, FileObj>> nonPartialFiles)
+        private static void SendByGroup(EDefterDbContext db, string basePath, EdefterFileOperation edefterFileOperation, EDefterModel eDefterInfo, List<IGrouping<string, FileObj>> fileGroups)
         {
-            foreach (var fileGroup in nonPartialFiles)
+            foreach (var fileGroup in fileGroups)
             {
                 FileObj edefterFile = new FileObj();
                 FileObj onayliBeratFile = new FileObj();
@@ -81,11 +81,11 @@ namespace EDefter.Operations
                     PopulateFileObj(onayliBeratFile);
 
                     edefterFile.IsFileQueued = CheckIfFileQueued(db, edefterFile.FileInfo, out var edefterFileStepIsReady);
-                    onayliBeratFile.IsFileQueued = CheckIfFileQueued(db, onayliBeratFile.FileInfo, out var onayliBeratFilStepIsReady);
+                    onayliBeratFile.IsFileQueued = CheckIfFileQueued(db, onayliBeratFile.FileInfo, out var onayliBeratFileStepIsReady);
 
                     if (edefterFile.IsFileQueued && onayliBeratFile.IsFileQueued)
                     {
-                        if (!edefterFileStepIsReady && !onayliBeratFilStepIsReady)
+                        if (!edefterFileStepIsReady && !onayliBeratFileStepIsReady)
                         {
                             pLogger.ERR("\n", "SendByGroup");
                             pLogger.ERR($"VKN ile olan Grup:{fileGroup?.Key} zaten kuyrukta!", "SendByGroup");
@@ -268,9 +268,9 @@ namespace EDefter.Operations
             }
         }
 
-        private static List<IGrouping<string, FileObj>> GetPartialFiles(List<string> partialFiles)
+        private static List<IGrouping<string, FileObj>> GetPartialFiles(List<string> filePaths)
         {
-            return partialFiles
+            return filePaths
                                     .Select(x => new FileObj
                                     {
                                         FilePath = x,
@@ -314,9 +314,9 @@ namespace EDefter.Operations
             return Convert.ToInt32(fileNames[index + 3].Substring(5, 1));
         }
 
-        private static List<IGrouping<string, FileObj>> GetNonPartialFiles(List<string> nonPartialFiles)
+        private static List<IGrouping<string, FileObj>> GetNonPartialFiles(List<string> filePaths)
         {
-            return nonPartialFiles
+            return filePaths
                                     .Select(x => new FileObj
                                     {
                                         FilePath = x,
@@ -332,12 +332,12 @@ namespace EDefter.Operations
 
         public static List<QueueLog> GetQueueLogList(EDefterDbContext db)
         {
-            return db.QueueLog.Where(x => x.StatusId == 1).OrderByDescending(x => x.InsertionDate).ToList();
+            return db.QueueLog.Where(x => x.StatusId == (int)STATUS.ACTIVE).OrderByDescending(x => x.InsertionDate).ToList();
         }
 
-        public static long InsertQueueLog(EDefterDbContext db, string queueStep, string filePath, EDefter.Enums.FILE_STATUS fileStatus)
+        public static long InsertQueueLog(EDefterDbContext db, string queueStep, string filePath, FILE_STATUS fileStatus)
         {
-            var existQueueLog = db.QueueLog.FirstOrDefault(x => x.StatusId == 1 && x.FilePath == filePath);
+            var existQueueLog = db.QueueLog.FirstOrDefault(x => x.StatusId == (int)STATUS.ACTIVE && x.FilePath == filePath);
             if (existQueueLog != null)
             {
                 return existQueueLog.QueueLogId;
@@ -379,12 +379,12 @@ namespace EDefter.Operations
 
         private static bool CheckZipExtension(EDefterDbContext db, string extension)
         {
-            return db.ZipFormat.Any(x => x.ZipFormatName.Equals(extension, StringComparison.CurrentCultureIgnoreCase) && x.StatusId == (int)STATUS.ACTIVE && x.IsAllowed == 1);
+            return db.ZipFormat.Any(x => x.ZipFormatName.Equals(extension, StringComparison.CurrentCultureIgnoreCase) && x.StatusId == (int)STATUS.ACTIVE && x.IsAllowed == (int)ISALLOWED.TRUE);
         }
 
         public static List<string> GetSupportedZipExtensions(EDefterDbContext db)
         {
-            return db.ZipFormat.Where(x => x.StatusId == (int)STATUS.ACTIVE && x.IsAllowed == 1).Select(x => x.ZipFormatName).ToList();
+            return db.ZipFormat.Where(x => x.StatusId == (int)STATUS.ACTIVE && x.IsAllowed == (int)ISALLOWED.TRUE).Select(x => x.ZipFormatName).ToList();
         }
 
         public static bool CheckEdefterGroup(IGrouping<string, FileObj> fileGroup)
@@ -471,7 +471,7 @@ namespace EDefter.Operations
         {
             using (EDefterDbContext db = new EDefterDbContext())
             {
-                var user = db.User.FirstOrDefault(x => x.MacAddress == vkn && x.UserPassword == userPasswordHash);
+                var user = db.User.FirstOrDefault(x => x.VKN == vkn && x.UserPassword == userPasswordHash);
 
 
                 user.LoginCount = user.LoginCount + 1;
@@ -504,14 +504,14 @@ namespace EDefter.Operations
 
         public static User GetUser(EDefterDbContext db)
         {
-            return db.User.FirstOrDefault(x => x.StatusId == 1);
+            return db.User.FirstOrDefault(x => x.StatusId == (int)STATUS.ACTIVE);
         }
 
         public static void InsertEdefterPathList(RequestUpdateEdefterPath request)
         {
             using (EDefterDbContext db = new EDefterDbContext())
             {
-                db.Database.ExecuteSqlRaw($"delete from Config");
+                db.Database.ExecuteSqlRaw("delete from Config");
 
                 var configList = request.EdefterPathList.Select(a => new Config
                 {
@@ -523,9 +523,9 @@ namespace EDefter.Operations
                 db.SaveChanges();
             }
         }
-        static bool CheckIfFileQueued(EDefterDbContext db, FileInfo filePath, out bool isEdefterFileReady)
+        static bool CheckIfFileQueued(EDefterDbContext db, FileInfo fileInfo, out bool isEdefterFileReady)
         {
-            var file = db.FileProcess.FirstOrDefault(x => x.FilePath == filePath.FullName && x.ModificationDate == filePath.LastWriteTime && x.FileStatusId != (int)FILE_STATUS.FILE_ERROR);
+            var file = db.FileProcess.FirstOrDefault(x => x.FilePath == fileInfo.FullName && x.ModificationDate == fileInfo.LastWriteTime && x.FileStatusId != (int)FILE_STATUS.FILE_ERROR);
             isEdefterFileReady = file?.FileStepId == (int)FILE_STEP.File_Sent;
 
             if (file != null)
@@ -567,7 +567,7 @@ namespace EDefter.Operations
         {
             using (EDefterDbContext db = new EDefterDbContext())
             {
-                var device = db.Device.FirstOrDefault(x => x.StatusId == 1);
+                var device = db.Device.FirstOrDefault(x => x.StatusId == (int)STATUS.ACTIVE);
 
                 if (device == null)
                 {
@@ -673,7 +673,7 @@ namespace EDefter.Operations
             {
                 foreach (var zipFormat in zipFormatList)
                 {
-                    string sql = $"Update [ZipFormat] SET IsAllowed = {{0}} Where ZipFormatId = {{1}}";
+                    string sql = "Update [ZipFormat] SET IsAllowed = {0} Where ZipFormatId = {1}";
                     db.Database.ExecuteSqlRaw(sql, zipFormat.IsAllowed, zipFormat.ZipFormatId);
                 }
             }
@@ -685,7 +685,7 @@ namespace EDefter.Operations
             {
                 var user = new User()
                 {
-                    MacAddress = vkn,
+                    VKN = vkn,
                     UserPassword = userPasswordHash
                 };
 
@@ -698,7 +698,7 @@ namespace EDefter.Operations
         {
             using (EDefterDbContext db = new EDefterDbContext())
             {
-                return db.ZipFormat.Where(x => x.StatusId == 1).ToList();
+                return db.ZipFormat.Where(x => x.StatusId == (int)STATUS.ACTIVE).ToList();
             }
         }
 
@@ -739,7 +739,7 @@ namespace EDefter.Operations
 
         internal static List<EdefterObj> GetReadyHostEdefter(EDefterDbContext db, List<ReadyHostEdefter> hostReadyEdefterList)
         {
-            var result = hostReadyEdefterList.Select(x => new EdefterObj
+            return hostReadyEdefterList.Select(x => new EdefterObj
             {
                 FileName = Path.GetFileNameWithoutExtension(x.FileName),
                 FileStepDescription = "Başarılı",
@@ -752,8 +752,6 @@ namespace EDefter.Operations
                 Status = x.Status,
                 BranchNo = FileManagement.GetBranchNo(Path.GetFileNameWithoutExtension(x.FileName))
             }).ToList();
-
-            return result;
         }
 
         internal static ResponseBase CallUpdateUserPassInHost(string userName, string userPassword, string newUserPassword)
@@ -789,9 +787,9 @@ namespace EDefter.Operations
             return false;
         }
 
-        internal static void UpdateLastEdeferRequestDate(EDefterDbContext db, DateTime requestDate)
+        internal static void UpdateLastEdefterRequestDate(EDefterDbContext db, DateTime requestDate)
         {
-            var sql = $"Update [ConfigSettings] SET LastEdefterRequestDate = {{0}}";
+            var sql = "Update [ConfigSettings] SET LastEdefterRequestDate = {0}";
             db.Database.ExecuteSqlRaw(sql, requestDate);
         }
 
@@ -805,16 +803,16 @@ namespace EDefter.Operations
         {
             using (EDefterDbContext db = new EDefterDbContext())
             {
-                string sql = $"Update [User] SET UserPassword = {{0}} Where VKN = {{1}} and UserPassword = {{2}} and StatusId = 1";
+                string sql = "Update [User] SET UserPassword = {0} Where VKN = {1} and UserPassword = {2} and StatusId = 1";
                 db.Database.ExecuteSqlRaw(sql, newPassword, userName, userPassword);
             }
         }
 
-        internal static bool CheckIfUserExist(string macAdress, string userPasswordHash)
+        internal static bool CheckIfUserExist(string vkn, string userPasswordHash)
         {
             using (EDefterDbContext db = new EDefterDbContext())
             {
-                var result = db.User.Where(x => x.StatusId == 1 && x.MacAddress == macAdress && x.UserPassword == userPasswordHash);
+                var result = db.User.Where(x => x.StatusId == (int)STATUS.ACTIVE && x.VKN == vkn && x.UserPassword == userPasswordHash);
                 if (result.Count() > 0)
                 {
                     return true;
@@ -843,22 +841,19 @@ namespace EDefter.Operations
 
         public static List<Config> GetConfigList(EDefterDbContext db)
         {
-            var configList = db.Config.Where(x => x.StatusId == (int)STATUS.ACTIVE);
-            return configList.ToList();
+            return db.Config.Where(x => x.StatusId == (int)STATUS.ACTIVE).ToList();
         }
 
         public static IQueryable<FileProcess> GetQueuedFileList(EDefterDbContext db)
         {
-            var files = (db.FileProcess.Where(x => x.FileStatusId == (int)FILE_STATUS.QUEUED));
-            return files;
+            return db.FileProcess.Where(x => x.FileStatusId == (int)FILE_STATUS.QUEUED);
         }
 
         public static int GetQueueThreadWorkingIntervalTime()
         {
             using (EDefterDbContext db = new EDefterDbContext())
             {
-                var timeInterval = db.ConfigSettings.FirstOrDefault(x => x.StatusId == (int)STATUS.ACTIVE).QueueThreadIntervalMinutes;
-                return timeInterval;
+                return db.ConfigSettings.FirstOrDefault(x => x.StatusId == (int)STATUS.ACTIVE).QueueThreadIntervalMinutes;
             }
         }
 
@@ -866,8 +861,7 @@ namespace EDefter.Operations
         {
             using (EDefterDbContext db = new EDefterDbContext())
             {
-                var timeInterval = db.ConfigSettings.FirstOrDefault(x => x.StatusId == (int)STATUS.ACTIVE).InvalidFileTransferIntervalMinutes;
-                return timeInterval;
+                return db.ConfigSettings.FirstOrDefault(x => x.StatusId == (int)STATUS.ACTIVE).InvalidFileTransferIntervalMinutes;
             }
         }
 
@@ -875,28 +869,26 @@ namespace EDefter.Operations
         {
             using (EDefterDbContext db = new EDefterDbContext())
             {
-                var timeInterval = db.ConfigSettings.FirstOrDefault(x => x.StatusId == (int)STATUS.ACTIVE).TransferFileThreadIntervalMinutes;
-                return timeInterval;
+                return db.ConfigSettings.FirstOrDefault(x => x.StatusId == (int)STATUS.ACTIVE).TransferFileThreadIntervalMinutes;
             }
         }
 
         public static FileDataPrep GetFileDataPrep(EDefterDbContext db, int fileId)
         {
-            var fileDataPrep = db.FileDataPrep.FirstOrDefault(x => x.FileId == fileId);
-            return fileDataPrep;
+            return db.FileDataPrep.FirstOrDefault(x => x.FileId == fileId);
         }
 
         public static ConfigSettings GetConfigSettings(EDefterDbContext db)
         {
-            return db.ConfigSettings.FirstOrDefault(x => x.StatusId == 1);
+            return db.ConfigSettings.FirstOrDefault(x => x.StatusId == (int)STATUS.ACTIVE);
         }
 
-        private static void UpdateCheckLastDate(EDefterDbContext db, int _configId)
+        private static void UpdateCheckLastDate(EDefterDbContext db, int configId)
         {
-            var configList = db.Config.FirstOrDefault(x => x.ConfigId == _configId);
-            if (configList != null)
+            var config = db.Config.FirstOrDefault(x => x.ConfigId == configId);
+            if (config != null)
             {
-                configList.LastCheckDate = DateTime.Now;
+                config.LastCheckDate = DateTime.Now;
             }
             db.SaveChanges();
         }
@@ -906,7 +898,7 @@ namespace EDefter.Operations
             var file = db.FileProcess.FirstOrDefault(x => x.FileId == fileId);
             int tryCount = (int)file.GetType().GetProperty(tryCountField).GetValue(file);
 
-            file.GetType().GetProperty(tryCountField).SetValue(file, tryCount += 1);
+            file.GetType().GetProperty(tryCountField).SetValue(file, tryCount + 1);
 
             db.SaveChanges();
         }
@@ -919,46 +911,46 @@ namespace EDefter.Operations
             db.SaveChanges();
         }
 
-        public static void UpdateFileStep(EDefterDbContext db, int _fileId, FILE_STEP _fileStep)
+        public static void UpdateFileStep(EDefterDbContext db, int fileId, FILE_STEP fileStep)
         {
-            var file = db.FileProcess.FirstOrDefault(x => x.FileId == _fileId);
-            file.FileStepId = (int)_fileStep;
+            var file = db.FileProcess.FirstOrDefault(x => x.FileId == fileId);
+            file.FileStepId = (int)fileStep;
 
             db.SaveChanges();
         }
 
         public static void UpdateQueueLog(EDefterDbContext db, long queueLogId, string queueStep, FILE_STATUS fileStatus)
         {
-            var file = db.QueueLog.FirstOrDefault(x => x.QueueLogId == queueLogId);
-            file.QueueStep = queueStep;
-            file.FileStatusId = (int)fileStatus;
-            file.ModificationDate = DateTime.Now;
+            var queueLog = db.QueueLog.FirstOrDefault(x => x.QueueLogId == queueLogId);
+            queueLog.QueueStep = queueStep;
+            queueLog.FileStatusId = (int)fileStatus;
+            queueLog.ModificationDate = DateTime.Now;
             db.SaveChanges();
         }
 
         public static void UpdateQueueStatus(EDefterDbContext db, long queueLogId, STATUS status)
         {
-            var file = db.QueueLog.FirstOrDefault(x => x.QueueLogId == queueLogId);
-            file.StatusId = (int)status;
-            file.ModificationDate = DateTime.Now;
+            var queueLog = db.QueueLog.FirstOrDefault(x => x.QueueLogId == queueLogId);
+            queueLog.StatusId = (int)status;
+            queueLog.ModificationDate = DateTime.Now;
             db.SaveChanges();
         }
 
         public static void UpdateQueueLogFileStatus(EDefterDbContext db, long queueLogId, FILE_STATUS fileStatus, MERKEZ_INFORMED merkezInformed)
         {
-            var file = db.QueueLog.FirstOrDefault(x => x.QueueLogId == queueLogId);
-            file.FileStatusId = (int)fileStatus;
-            file.ModificationDate = DateTime.Now;
-            file.IsMerkezInformed = (int)merkezInformed;
+            var queueLog = db.QueueLog.FirstOrDefault(x => x.QueueLogId == queueLogId);
+            queueLog.FileStatusId = (int)fileStatus;
+            queueLog.ModificationDate = DateTime.Now;
+            queueLog.IsMerkezInformed = (int)merkezInformed;
             db.SaveChanges();
         }
 
         public static bool UpdateQueueTryCount(EDefterDbContext db, long queueLogId, string tryCountField, int maxTryQueueCount)
         {
-            var file = db.QueueLog.FirstOrDefault(x => x.QueueLogId == queueLogId);
-            int tryCount = (int)file.GetType().GetProperty(tryCountField).GetValue(file);
+            var queueLog = db.QueueLog.FirstOrDefault(x => x.QueueLogId == queueLogId);
+            int tryCount = (int)queueLog.GetType().GetProperty(tryCountField).GetValue(queueLog);
             tryCount++;
-            file.GetType().GetProperty(tryCountField)?.SetValue(file, tryCount);
+            queueLog.GetType().GetProperty(tryCountField)?.SetValue(queueLog, tryCount);
 
             db.SaveChanges();
 
@@ -980,13 +972,11 @@ namespace EDefter.Operations
         {
             using (EDefterDbContext db = new EDefterDbContext())
             {
-                var configList = db.Config.Where(x => x.StatusId == (int)STATUS.ACTIVE).Select(x => new PathDTO
+                return db.Config.Where(x => x.StatusId == (int)STATUS.ACTIVE).Select(x => new PathDTO
                 {
                     Path = x.Path,
                     Description = x.Description
                 }).ToList();
-
-                return configList;
             }
         }
 
@@ -994,7 +984,7 @@ namespace EDefter.Operations
         {
             using (EDefterDbContext db = new EDefterDbContext())
             {
-                return db.FileProcess.Where(x => x.FileStatusId == 2 && x.IsMerkezInformed == 0).ToList();
+                return db.FileProcess.Where(x => x.FileStatusId == (int)FILE_STATUS.PROCESSING_ERROR && x.IsMerkezInformed == (int)MERKEZ_INFORMED.FALSE).ToList();
             }
         }
 
@@ -1002,7 +992,7 @@ namespace EDefter.Operations
         {
             using (EDefterDbContext db = new EDefterDbContext())
             {
-                return db.QueueLog.Where(x => x.StatusId == 1 && x.FileStatusId == 5 && x.IsMerkezInformed == 0).ToList();
+                return db.QueueLog.Where(x => x.StatusId == (int)STATUS.ACTIVE && x.FileStatusId == (int)FILE_STATUS.ADD_TO_QUEUE_ERROR && x.IsMerkezInformed == (int)MERKEZ_INFORMED.FALSE).ToList();
             }
         }
     }

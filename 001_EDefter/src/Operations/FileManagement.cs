@@ -30,8 +30,8 @@ namespace EDefter.Operations
 {
     public class FileManagement
     {
-        private static readonly object obj = new object();
-        private static readonly object obj2 = new object();
+        private static readonly object queueLock = new object();
+        private static readonly object transferLock = new object();
 
         [DllImport("mbuuid.dll", EntryPoint = "getmbuuid", CharSet = CharSet.Ansi, CallingConvention = CallingConvention.StdCall)]
         [return: MarshalAs(UnmanagedType.LPStr)]
@@ -41,7 +41,7 @@ namespace EDefter.Operations
         {
             try
             {
-                lock (obj)
+                lock (queueLock)
                 {
                     pLogger.INFO("Queue Thread started");
 
@@ -109,7 +109,7 @@ namespace EDefter.Operations
         {
             try
             {
-                lock (obj2)
+                lock (transferLock)
                 {
                     pLogger.INFO("File Sending Thread started");
 
@@ -261,8 +261,8 @@ namespace EDefter.Operations
 
                     stopWatch.Start();
 
-                    bool isEncrypted = false;
-                    if (!_edefterFileOperation.ExtractFile(_sourceFileInfo, ref extractedPath, ref isEncrypted))
+                    bool isExtractionFailedAtPacketProcess = false;
+                    if (!_edefterFileOperation.ExtractFile(_sourceFileInfo, ref extractedPath, ref isExtractionFailedAtPacketProcess))
                     {
                         DbManagement.UpdateFileStep(_db, file.FileId, FILE_STEP.File_Extract_Fail);
                         break;
@@ -281,7 +281,7 @@ namespace EDefter.Operations
                         break;
                     }
 
-                    var sessionId = sessionResponse.SessionId.ToString();
+                    var sessionId = sessionResponse.SessionId;
                     StopWatch("Transferring AES Key", stopWatch, fileNameForLog);
 
 
@@ -432,7 +432,7 @@ namespace EDefter.Operations
                     {
                         using (StreamReader readStream = new StreamReader(receiveStream))
                         {
-                            string Out = readStream.ReadToEnd();
+                            readStream.ReadToEnd();
                         }
                     }
                 }
@@ -467,9 +467,7 @@ namespace EDefter.Operations
             if (fileProcess.DelayedDays <= 0)
                 return DateTime.Today;
 
-            var delayedTransferDay = fileProcess.InsertionDate.Value.AddDays(fileProcess.DelayedDays);
-
-            return delayedTransferDay;
+            return fileProcess.InsertionDate.Value.AddDays(fileProcess.DelayedDays);
         }
 
         private static bool TransferFileToHostWithMinio(FileInfo filePackage, string taxPayerTaxNo, S3Info s3Info)
@@ -611,8 +609,7 @@ namespace EDefter.Operations
             RNGCryptoServiceProvider rNGCryptoServiceProvider = new RNGCryptoServiceProvider();
             byte[] random = new byte[32];
             rNGCryptoServiceProvider.GetBytes(random);
-            var keyGenerated = BitConverter.ToString(random).Replace("-", "");
-            return keyGenerated;
+            return BitConverter.ToString(random).Replace("-", "");
         }
 
         private static bool SendAESKeyAndSessionIdToHost(string encryptedText, string sessionId)
@@ -665,14 +662,14 @@ namespace EDefter.Operations
             }
         }
 
-        private static string EncryptText(string sessionKey, string publicDailyKey)
+        private static string EncryptText(string text, string publicDailyKey)
         {
             //RSA Sifreleme..
             RSAResult objRSAKEys = new RSAResult();
             objRSAKEys.sbExponent = new StringBuilder(pUtil.GetConfigStr("PGK_PUBLIC_EXPONENT", ""));
             objRSAKEys.sbModulus = new StringBuilder(publicDailyKey);
 
-            RSAStringEncryption objRSA = new RSAStringEncryption(sessionKey, objRSAKEys);
+            RSAStringEncryption objRSA = new RSAStringEncryption(text, objRSAKEys);
 
             objRSA.DeSign();
 
@@ -869,9 +866,7 @@ namespace EDefter.Operations
                                    headerXML.DocumentId +
                                    headerXML.SessionId;
 
-            var concatenatedTextHash = CalculateStringHash(concatenatedText);
-
-            return concatenatedTextHash;
+            return CalculateStringHash(concatenatedText);
         }
 
         private static bool CompressFile(FileInfo fileInfo, FileInfo destFileInfo)
@@ -926,9 +921,7 @@ namespace EDefter.Operations
         {
             try
             {
-                bool result = new AESFileEncryption(fileCompressedDest, fileEncryptionDest, sessionKey, "00000000000000000000000000000000", PaddingMode.None, CipherMode.CBC).Encrypt();
-
-                return result;
+                return new AESFileEncryption(fileCompressedDest, fileEncryptionDest, sessionKey, "00000000000000000000000000000000", PaddingMode.None, CipherMode.CBC).Encrypt();
             }
             catch (Exception ex)
             {
@@ -1014,7 +1007,7 @@ namespace EDefter.Operations
                 PublicIpAddress = publicIp,
                 ProcessorId = ManagementObjectSearch("Processor", "ProcessorId"),
                 InsertionDate = DateTime.Now,
-                StatusId = 1
+                StatusId = (int)STATUS.ACTIVE
             };
         }
         public static string GetPublicIp()
@@ -1057,23 +1050,23 @@ namespace EDefter.Operations
 
         internal static Device CreateDeviceObjForLinux()
         {
-            var bashAddress = "sudo dmidecode --string baseboard-product-name"; // BaseBoard
-            var bashAddress2 = "sudo dmidecode | grep -w UUID | sed \"s/^.UUID\\: //g\""; // Processor ID
-            var bashAddress3 = "cat /sys/class/net/$(ip route show default | awk '/default/ {print $5}')/address"; // Mac Adress 
+            var baseBoardCommand = "sudo dmidecode --string baseboard-product-name";
+            var processorIdCommand = "sudo dmidecode | grep -w UUID | sed \"s/^.UUID\\: //g\"";
+            var macAddressCommand = "cat /sys/class/net/$(ip route show default | awk '/default/ {print $5}')/address";
 
-            var bashAddress4 = "lsblk --nodeps -o serial -n"; //DiskDrive Serial Number
-            var bashAddress5 = "( lsb_release -ds || cat /etc/*release || uname -om ) 2>/dev/null | head -n1"; //OS Version 
+            var diskDriveSerialNumberCommand = "lsblk --nodeps -o serial -n";
+            var operatingSystemVersionCommand = "( lsb_release -ds || cat /etc/*release || uname -om ) 2>/dev/null | head -n1";
 
             return new Device()
             {
                 DeviceId = Guid.NewGuid().ToString(),
-                BaseBoard = bashAddress.Bash(),
-                DiskDriveSerialNumber = bashAddress4.Bash(),
-                OperatingSystemVersion = bashAddress5.Bash(),
-                MacAdress = bashAddress3.Bash(),
-                ProcessorId = bashAddress2.Bash(),
+                BaseBoard = baseBoardCommand.Bash(),
+                DiskDriveSerialNumber = diskDriveSerialNumberCommand.Bash(),
+                OperatingSystemVersion = operatingSystemVersionCommand.Bash(),
+                MacAdress = macAddressCommand.Bash(),
+                ProcessorId = processorIdCommand.Bash(),
                 InsertionDate = DateTime.Now,
-                StatusId = 1
+                StatusId = (int)STATUS.ACTIVE
             };
         }
 
@@ -1089,17 +1082,17 @@ namespace EDefter.Operations
             }
         }
 
-        public static string ManagementObjectSearch(string TableName /*Tablo İsmi*/, string MethodName/*Özellik Adı*/)
+        public static string ManagementObjectSearch(string tableName, string propertyName)
         {
             try
             {
-                using ManagementObjectSearcher s = new ManagementObjectSearcher("Select * from Win32_" + TableName);
+                using ManagementObjectSearcher s = new ManagementObjectSearcher("Select * from Win32_" + tableName);
                 using ManagementObjectCollection results = s.Get();
                 foreach (var queryObj in results)
                 {
                     try
                     {
-                        return queryObj[MethodName].ToString();
+                        return queryObj[propertyName].ToString();
                     }
                     catch (Exception)
                     {
@@ -1109,7 +1102,7 @@ namespace EDefter.Operations
             }
             catch (Exception)
             {
-                pLogger.ERR("Management Object Search Problem. ////---  DeviceName:" + TableName + " -- DeviceInfo:" + MethodName, "ManagementObjectSearch");
+                pLogger.ERR("Management Object Search Problem. ////---  DeviceName:" + tableName + " -- DeviceInfo:" + propertyName, "ManagementObjectSearch");
                 return "";
             }
             return "";
@@ -1120,7 +1113,7 @@ namespace EDefter.Operations
             var motherBoardId = GetMBId().Replace("-", "");
             pLogger.INFO("MotherBoard is equal to: " + motherBoardId);
 
-            if (string.IsNullOrEmpty(motherBoardId) || (motherBoardId).Contains("000000000000000000000000"))
+            if (string.IsNullOrEmpty(motherBoardId) || motherBoardId.Contains("000000000000000000000000"))
                 throw new Exception("problem when taking MotherBoardId");
 
             return motherBoardId;
@@ -1131,13 +1124,13 @@ namespace EDefter.Operations
             var macAddress = string.Empty;
             try
             {
-                macAddress = System.Net.NetworkInformation.NetworkInterface.GetAllNetworkInterfaces()
+                macAddress = NetworkInterface.GetAllNetworkInterfaces()
                 .Where(nic => nic.OperationalStatus == OperationalStatus.Up && nic.NetworkInterfaceType == NetworkInterfaceType.Ethernet)
                 .Select(nic => nic.GetPhysicalAddress().ToString())
                 .FirstOrDefault();
 
                 if(string.IsNullOrEmpty(macAddress))
-                    macAddress = System.Net.NetworkInformation.NetworkInterface.GetAllNetworkInterfaces()
+                    macAddress = NetworkInterface.GetAllNetworkInterfaces()
                     .Where(nic => nic.OperationalStatus == OperationalStatus.Up && nic.NetworkInterfaceType == NetworkInterfaceType.Wireless80211)
                     .Select(nic => nic.GetPhysicalAddress().ToString())
                     .FirstOrDefault();
@@ -1166,14 +1159,14 @@ namespace EDefter.Operations
 
         internal static void RunProcess()
         {
-            string queueFilePath = @"C:\AllPublish\e-DefterBildirim\EDefterApp\EdefterApp\EDefterApp.exe";
+            string edefterAppPath = @"C:\AllPublish\e-DefterBildirim\EDefterApp\EdefterApp\EDefterApp.exe";
 
-            if(!File.Exists(queueFilePath))
+            if(!File.Exists(edefterAppPath))
             {
                 throw new Exception("File does not exist");
             }
 
-            ProcessStartInfo processStartInfo = new ProcessStartInfo(queueFilePath);
+            ProcessStartInfo processStartInfo = new ProcessStartInfo(edefterAppPath);
 
             processStartInfo.UseShellExecute = true;
 
@@ -1188,10 +1181,10 @@ namespace EDefter.Operations
             {
                 int idx = fileName.StartsWith("GIB-") ? 6 : 5;
 
-                string[] spiltFileName = fileName.Split('-');
-                if (spiltFileName.Count() == idx)
+                string[] fileNameParts = fileName.Split('-');
+                if (fileNameParts.Length == idx)
                 {
-                    int branchNo = Convert.ToInt32(spiltFileName[idx - 1]);
+                    int branchNo = Convert.ToInt32(fileNameParts[idx - 1]);
                     return branchNo.ToString();
                 }
                 else

@@ -17,9 +17,7 @@ namespace EDefter.Operations
 
                 // Decryption needs the private part of the key and the same PKCS#1 v1.5 padding
                 // used by RSAEncryptData.
-                byte[] decryptedData = RSA.Decrypt(dataToDecrypt, RSAEncryptionPadding.Pkcs1);
-
-                return decryptedData;
+                return RSA.Decrypt(dataToDecrypt, RSAEncryptionPadding.Pkcs1);
             }
         }
 
@@ -29,15 +27,13 @@ namespace EDefter.Operations
             {
                 RSA.PersistKeyInCsp = false;
                 // Import the RSA Key information. This only needs
-                // toinclude the public key information.
+                // to include the public key information.
                 RSA.ImportParameters(key);
 
 
                 // PKCS#1 v1.5 padding limits the input to the key size in bytes minus 11, so 245
                 // bytes for a 2048-bit key; anything longer throws.
-                var encryptedData = RSA.Encrypt(dataToEncrypt, RSAEncryptionPadding.Pkcs1);
-
-                return encryptedData;
+                return RSA.Encrypt(dataToEncrypt, RSAEncryptionPadding.Pkcs1);
             }
         }
 
@@ -48,27 +44,24 @@ namespace EDefter.Operations
                 RSA.PersistKeyInCsp = false;
                 RSA.ImportParameters(key);
 
-                // Despite the variable name this is the signature, not a hash. It is SHA-256 with
-                // PKCS#1 padding and needs the private key.
-                var dataHash = RSA.SignData(dataToSign, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
-
-                return dataHash;
+                // The signature is SHA-256 with PKCS#1 padding and needs the private key.
+                return RSA.SignData(dataToSign, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
             }
 
         }
 
         public static bool RSAVerifyData(byte[] dataToVerify, byte[] signature, RSAParameters key)
         {
-            using (RSACryptoServiceProvider RSA2 = new RSACryptoServiceProvider(2048))
+            using (RSACryptoServiceProvider RSA = new RSACryptoServiceProvider(2048))
             {
-                RSA2.PersistKeyInCsp = false;
+                RSA.PersistKeyInCsp = false;
                 // Import the RSA Key information. This only needs
-                // toinclude the public key information.
-                RSA2.ImportParameters(key);
+                // to include the public key information.
+                RSA.ImportParameters(key);
 
                 // This must use the same SHA-256 and PKCS#1 choice as RSASignData or every signature
                 // will fail to verify.
-                return RSA2.VerifyData(dataToVerify, signature, HashAlgorithmName.SHA256,RSASignaturePadding.Pkcs1);
+                return RSA.VerifyData(dataToVerify, signature, HashAlgorithmName.SHA256,RSASignaturePadding.Pkcs1);
             }
 
         }

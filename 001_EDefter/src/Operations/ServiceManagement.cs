@@ -17,8 +17,6 @@ namespace EDefter.Operations
     public class ServiceManagement
     {
 
-        #region Private Method
-
         /// <summary>
         /// The password is expected already hashed; it is sent as given and left out of the request
         /// log line.
@@ -120,7 +118,7 @@ namespace EDefter.Operations
                         RequestInvalidFileTransfer requestData = new RequestInvalidFileTransfer
                         {
                             FileName = new FileInfo(queueLog.FilePath).Name,
-                            FileStepId = (int)(FILE_STATUS.MERKEZ_ERROR_HANDLING),
+                            FileStepId = (int)FILE_STATUS.MERKEZ_ERROR_HANDLING,
                             FileStepDescription = queueLog.QueueStep,
                             InsertionDate = queueLog.InsertionDate,
                         };
@@ -191,7 +189,7 @@ namespace EDefter.Operations
         {
             // The date comes from the active settings row (StatusId 1). When there is none,
             // DateTime.MinValue is sent, which asks for the full list.
-            var lastRequestDate = _db.ConfigSettings.Where(x => x.StatusId == 1).Select(x => x.LastEdefterRequestDate).FirstOrDefault();
+            var lastRequestDate = _db.ConfigSettings.Where(x => x.StatusId == (int)STATUS.ACTIVE).Select(x => x.LastEdefterRequestDate).FirstOrDefault();
 
             var request = new RequestGetEdefterList()
             {
@@ -322,17 +320,13 @@ namespace EDefter.Operations
         }
 
 
-        /// <summary>
-        /// The ?. on DocumentId has no effect, because fileDataprep has already been dereferenced
-        /// on the line above.
-        /// </summary>
         internal static ResponseCheckEdefterEligibity CheckEdefterEligibity(FileDataPrep fileDataprep)
         {
             var request = new RequestCheckEdefterEligibity()
             {
                 DokumanTipi = fileDataprep.DokumanTipi.ToString(),
                 Donemi = fileDataprep.Donem,
-                FileUniqueId = fileDataprep?.DocumentId,
+                FileUniqueId = fileDataprep.DocumentId,
                 OlusturmaTarihi = fileDataprep.OlusturmaTarihi,
                 TekilNo = fileDataprep.TekilNo,
                 Vkn = fileDataprep.TaxPayerTaxNo
@@ -403,11 +397,6 @@ namespace EDefter.Operations
 
             return resp;
         }
-
-
-
-
-        #endregion
 
     }
 }

@@ -1,7 +1,7 @@
 using Edefter.Core.FileOperation;
 using Edefter.Core.FileOperation.Model;
+using EDefter.Enums;
 using EDefter.Model;
-using EDefter.Operations;
 using System;
 using System.IO;
 using System.Linq;
@@ -19,7 +19,7 @@ namespace EDefter.Operations
         /// This fills edefter from the ledger XML, then runs XSD and rule-checker validation. It
         /// returns false and sets edefter.Error on any failure, and never lets an exception out.
         /// </summary>
-        public static bool EdefterInfo(string xmlPath, ref EDefterModel edefter, string basePath,EDefter.Enums.FILE_TYPE fileType, long queueLogId, EDefterDbContext db)
+        public static bool EdefterInfo(string xmlPath, ref EDefterModel edefter, string basePath,FILE_TYPE fileType, long queueLogId, EDefterDbContext db)
         {
             try
             {
@@ -51,8 +51,8 @@ namespace EDefter.Operations
                 // When the first reference has an empty URI, its own text is used; otherwise the
                 // second reference is taken. Whitespace is stripped so line-wrapped values compare
                 // equal.
-                var ds_reference_node = doc.GetElementsByTagName("ds:Reference")[0];
-                edefter.CounterSignature = Regex.Replace(string.IsNullOrEmpty(ds_reference_node.Attributes["URI"].Value)
+                var dsReferenceNode = doc.GetElementsByTagName("ds:Reference")[0];
+                edefter.CounterSignature = Regex.Replace(string.IsNullOrEmpty(dsReferenceNode.Attributes["URI"].Value)
                                                                                      ? doc.GetElementsByTagName("ds:Reference")[0].InnerText
                                                                                      : doc.GetElementsByTagName("ds:Reference")[1].InnerText, @"\s+", "");
 
@@ -136,7 +136,7 @@ namespace EDefter.Operations
 
                 // A finished rule check is not repeated; a stored failure just rethrows, so
                 // retries never call the checker again.
-                if (queueLog.IsSchValidationDone != (int)EDefter.Enums.IS_VALIDATION_SCH_DONE.TRUE)
+                if (queueLog.IsSchValidationDone != (int)IS_VALIDATION_SCH_DONE.TRUE)
                 {
                     var schPath = MapSchFile(rootPath, fileType, type);
                     var result = ServiceManagement.CallValidateSch(schPath, xmlPath);
@@ -145,11 +145,11 @@ namespace EDefter.Operations
                     {
                         RalraTec.pLogger.ERR(result.ExceptionMessage, "EdefterInfo");
 
-                        queueLog.IsSchValid = (int)EDefter.Enums.IS_VALID_SCH.FALSE;
+                        queueLog.IsSchValid = (int)IS_VALID_SCH.FALSE;
 
                         if (queueLog.SchTryCount > maxTrySchValidationCount)
                         {
-                            queueLog.IsSchValidationDone = (int)EDefter.Enums.IS_VALIDATION_SCH_DONE.TRUE;
+                            queueLog.IsSchValidationDone = (int)IS_VALIDATION_SCH_DONE.TRUE;
                         }
 
                         queueLog.SchTryCount++;
@@ -157,15 +157,15 @@ namespace EDefter.Operations
                         throw new Exception(" Sch Kontrolü Hatalıdır");
                     }
 
-                    queueLog.IsSchValid = (int)EDefter.Enums.IS_VALID_SCH.TRUE;
-                    queueLog.IsSchValidationDone = (int)EDefter.Enums.IS_VALIDATION_SCH_DONE.TRUE;
+                    queueLog.IsSchValid = (int)IS_VALID_SCH.TRUE;
+                    queueLog.IsSchValidationDone = (int)IS_VALIDATION_SCH_DONE.TRUE;
 
                     db.SaveChanges();
 
                 }
                 else
                 {
-                    if (queueLog.IsSchValid == (int)EDefter.Enums.IS_VALID_SCH.FALSE)
+                    if (queueLog.IsSchValid == (int)IS_VALID_SCH.FALSE)
                     {
                         throw new Exception(" Sch Kontrolü Hatalıdır");
                     }
@@ -214,9 +214,9 @@ namespace EDefter.Operations
             RalraTec.pLogger.INFO($"Document {xmlPath} xsd verification success ");
         }
 
-        public static string MapSchFile(string rootPath, EDefter.Enums.FILE_TYPE eDefter, EDEFTER_TYPE edefterType)
+        public static string MapSchFile(string rootPath, FILE_TYPE fileType, EDEFTER_TYPE edefterType)
         {
-            if (eDefter == EDefter.Enums.FILE_TYPE.ONAYLI_BERAT)
+            if (fileType == FILE_TYPE.ONAYLI_BERAT)
             {
                 return Path.Combine(rootPath, EdefterBeratSchFileName);
             }
@@ -259,13 +259,12 @@ namespace EDefter.Operations
             int lineCount = File.ReadLines(path).Count();
             // For example, 1000 lines and 5000 bytes give a skip of 900.
             int skipCount = lineCount - ((fileLength > 100) ? 100 : 0);
-            var enumerable = from line in File.ReadLines(path) select line;
-            string data = string.Join(Environment.NewLine, enumerable.Skip(skipCount));
-            string referenceBlock = this.FindSpesific(data, "<ds:Reference ", "</ds:Reference");
+            string data = string.Join(Environment.NewLine, File.ReadLines(path).Skip(skipCount));
+            string referenceBlock = this.FindSpecific(data, "<ds:Reference ", "</ds:Reference");
             int typeIndex = referenceBlock.IndexOf(" Type");
             if (typeIndex == -1)
             {
-                result = this.FindSpesific(referenceBlock, "<ds:DigestValue>", "</ds:DigestValue");
+                result = this.FindSpecific(referenceBlock, "<ds:DigestValue>", "</ds:DigestValue");
             }
             else
             {
@@ -273,8 +272,8 @@ namespace EDefter.Operations
                 string remainder = data.Substring(typeIndex);
                 int referenceEnd = remainder.IndexOf("</ds:Reference") + "</ds:Reference".Length;
                 remainder = remainder.Substring(referenceEnd);
-                referenceBlock = this.FindSpesific(remainder, "<ds:Reference ", "</ds:Reference");
-                result = this.FindSpesific(referenceBlock, "<ds:DigestValue>", "</ds:DigestValue");
+                referenceBlock = this.FindSpecific(remainder, "<ds:Reference ", "</ds:Reference");
+                result = this.FindSpecific(referenceBlock, "<ds:DigestValue>", "</ds:DigestValue");
             }
             return result;
         }
@@ -283,7 +282,7 @@ namespace EDefter.Operations
         /// This returns the text between the first occurrence of first and the first occurrence of
         /// last. It throws when either marker is missing or last comes before first.
         /// </summary>
-        private string FindSpesific(string data, string first, string last)
+        private string FindSpecific(string data, string first, string last)
         {
             int startIndex = data.IndexOf(first);
             int endIndex = data.IndexOf(last);
