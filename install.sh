@@ -7,11 +7,11 @@ set -euo pipefail
 root=$(realpath -m "${1:?usage: install.sh ROOT}")
 here=$(cd "$(dirname "$0")" && pwd)
 
-dotnet publish "$here/001_EDefter" -o "$root/EDefter" --nologo -v q
+dotnet publish "$here/EDefter" -o "$root/EDefter" --nologo -v q
 dotnet publish "$here/003_EDefterUpdater" -o "$root/EDefterUpdater" --nologo -v q
 dotnet publish "$here/005_EDefterUpdaterUpdater" -o "$root/EDefterUpdaterUpdater" --nologo -v q
 cp "$root/EDefterUpdaterUpdater/EDefterUpdaterUpdater" "$root/EDefterUpdaterUpdater/EDefterUpdaterUpdater.exe"
-[ -f "$root/EDefter/EDefter.db" ] || sqlite3 "$root/EDefter/EDefter.db" < "$here/001_EDefter/EDefter.sql"
+[ -f "$root/EDefter/EDefter.db" ] || sqlite3 "$root/EDefter/EDefter.db" < "$here/EDefter/EDefter.sql"
 mkdir -p "$root/EDefterApp" "$root/Validation"
-cp "$here"/001_EDefter/Validation/* "$root/Validation/"
+cp "$here"/EDefter/Validation/* "$root/Validation/"
 echo "installed under $root"

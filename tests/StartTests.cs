@@ -26,10 +26,10 @@ namespace EDefter.Tests
         {
             var install = Directory.CreateTempSubdirectory("edefter-start-").FullName;
             var program = Path.Combine(install, "EDefter");
-            CopyFolder(Path.Combine(Root, "001_EDefter/bin/Debug/net10.0"), program);
-            CopyFolder(Path.Combine(Root, "001_EDefter/bin/Debug/Validation"), Path.Combine(install, "Validation"));
+            CopyFolder(Path.Combine(Root, "EDefter/bin/Debug/net10.0"), program);
+            CopyFolder(Path.Combine(Root, "EDefter/bin/Debug/Validation"), Path.Combine(install, "Validation"));
             File.Delete(Path.Combine(program, "EDefter.db"));
-            Run("sqlite3", $"\"{Path.Combine(program, "EDefter.db")}\" \".read {Path.Combine(Root, "001_EDefter/EDefter.sql")}\"");
+            Run("sqlite3", $"\"{Path.Combine(program, "EDefter.db")}\" \".read {Path.Combine(Root, "EDefter/EDefter.sql")}\"");
 
             var process = Process.Start(new ProcessStartInfo("dotnet", "EDefter.dll") { WorkingDirectory = program, RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true });
             process.OutputDataReceived += (s, e) => { };

@@ -67,7 +67,7 @@ namespace EDefter.Tests
         public void NewerEdefterAndEdefterAppAreReplacedFromTheirPackages()
         {
             var edefter = Directory.CreateTempSubdirectory().FullName;
-            foreach (var file in Directory.GetFiles(Path.Combine(Repository, "001_EDefter/bin/Debug/net10.0")).Where(x => !x.EndsWith(".db")))
+            foreach (var file in Directory.GetFiles(Path.Combine(Repository, "EDefter/bin/Debug/net10.0")).Where(x => !x.EndsWith(".db")))
                 File.Copy(file, Path.Combine(edefter, Path.GetFileName(file)));
             Package("Edefter-9.1.zip", edefter);
             var app = Directory.CreateTempSubdirectory().FullName;

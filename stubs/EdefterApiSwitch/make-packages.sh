@@ -10,7 +10,7 @@ packages="$here/bin/Debug/net10.0/packages"
 work=$(mktemp -d)
 mkdir -p "$packages"
 
-dotnet publish "$here/../../001_EDefter" -o "$work/Edefter" --nologo -v q
+dotnet publish "$here/../../EDefter" -o "$work/Edefter" --nologo -v q
 rm -f "$work/Edefter/EDefter.db"
 dotnet publish "$here/../../003_EDefterUpdater" -o "$work/EdefterUpdater" --nologo -v q
 for app in Edefter EdefterUpdater; do
