@@ -15,9 +15,9 @@ namespace Edefter.Core.FileOperation
         /// Signatures match after trimming outer whitespace only; the comparison is ordinal and
         /// case sensitive, and a missing signature, left by a file that could not be read, matches none.
         /// </summary>
-        public bool CrossValidation(string EdefterSignatureInEdefter, string EdefterSignatureInOnayliBerat)
+        public bool CrossValidation(string edefterSignatureInEdefter, string edefterSignatureInOnayliBerat)
         {
-            return EdefterSignatureInEdefter != null && EdefterSignatureInEdefter.Trim() == EdefterSignatureInOnayliBerat?.Trim();
+            return edefterSignatureInEdefter != null && edefterSignatureInEdefter.Trim() == edefterSignatureInOnayliBerat?.Trim();
         }
 
         private bool CheckExtractedFilesNames(List<string> extractedFilePathList)
@@ -43,19 +43,16 @@ namespace Edefter.Core.FileOperation
 
             // The root name is the second dash-separated part of the approved file name; a name
             // without a dash makes this index throw.
-            var getRootName = approvedFile.Split('-')[1];
+            var rootName = approvedFile.Split('-')[1];
 
             // All three names, the approved one included, must contain that root name.
-            if (fileNames.Where(x => x.Contains(getRootName)).Count() != 3)
+            if (fileNames.Where(x => x.Contains(rootName)).Count() != 3)
             {
                 pLogger.INFO("All files does not have the same root name!");
                 return false;
             }
 
             return true;
-
-
-
         }
 
         /// <summary>
@@ -136,14 +133,9 @@ namespace Edefter.Core.FileOperation
         {
             try
             {
-                List<string> files = new List<string>();
-                foreach (var f in
-                    Directory.EnumerateFiles(path, "*.*", SearchOption.AllDirectories)
-                        .Where(s => searchPatterns.Any(ext => ext == Path.GetExtension(s))))
-                {
-                    files.Add(f);
-                }
-                return files;
+                return Directory.EnumerateFiles(path, "*.*", SearchOption.AllDirectories)
+                        .Where(s => searchPatterns.Any(ext => ext == Path.GetExtension(s)))
+                        .ToList();
             }
             catch (Exception)
             {

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Runtime.InteropServices;
 
 namespace Edefter.Core.FileOperation.Utils
 {
@@ -8,7 +9,7 @@ namespace Edefter.Core.FileOperation.Utils
         /// On Linux the temp root is fixed to /tmp; elsewhere the trailing separator is removed
         /// from the system temp path so the "/" joins below do not double it.
         /// </summary>
-        public static string TempFolderPath = System.Runtime.InteropServices.RuntimeInformation.IsOSPlatform(System.Runtime.InteropServices.OSPlatform.Linux) ? "/tmp" : Path.GetDirectoryName(Path.GetTempPath());
+        public static string TempFolderPath = RuntimeInformation.IsOSPlatform(OSPlatform.Linux) ? "/tmp" : Path.GetDirectoryName(Path.GetTempPath());
         public static string QueuedFolderPath = TempFolderPath + "/eDefterQueue";
         /// <summary>
         /// Both XPath strings end with a space, so callers must trim them or the namespace-prefixed
@@ -47,8 +48,6 @@ namespace Edefter.Core.FileOperation.Utils
             public static string CaprazValidationError = "Çapraz doğrulama kontrolü hatalıdır";
             public static string CounterSignatureError = "Counter Signature doğrulama kontrolü hatalıdır";
             public static string FileAddedToTheQueueSuccessfully = "Dosya başarıyla kuyruğa eklenmiştir";
-
-
         }
 
     }
