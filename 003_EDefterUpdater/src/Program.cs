@@ -1,4 +1,4 @@
-using EDefter.Operations;
+using EDefterUpdater.Operations;
 using Microsoft.AspNetCore;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Hosting.WindowsServices;

@@ -1,6 +1,6 @@
-using EDefter.Operations;
 using EDefterUpdater.DTO;
 using EDefterUpdater.Response;
+using EDefterUpdaterShared;
 using EDefterUpdaterShared.DTO;
 using EdefterUpdaterShared.Helper;
 using Newtonsoft.Json;
@@ -27,13 +27,13 @@ namespace EDefterUpdater.Operations
 
                 DirInfo dirInfo = new DirInfo();
                 DirInfo appDirInfo = new DirInfo();
-                PopulateEDefterdirInfo(dirInfo);
-                PopulateEDefterAppdirInfo(appDirInfo);
+                PopulateEDefterDirInfo(dirInfo);
+                PopulateEDefterAppDirInfo(appDirInfo);
 
                 Directory.CreateDirectory(dirInfo.UpdateOperationDirPath);
                 Directory.CreateDirectory(appDirInfo.UpdateOperationDirPath);
 
-                FileManagement.CreateDB(dirInfo.AppInfoPath);
+                FileManagement.CreateAppInfo(dirInfo.AppInfoPath);
                 string appInfo = FileHelper.ReadFile(dirInfo.AppInfoPath);
 
                 AppInfoDTO appInfoObj = JsonConvert.DeserializeObject<AppInfoDTO>(appInfo);
@@ -73,45 +73,44 @@ namespace EDefterUpdater.Operations
             }
         }
 
-        private static void PopulateEDefterdirInfo(DirInfo dirInfo)
+        private static void PopulateEDefterDirInfo(DirInfo dirInfo)
         {
             dirInfo.Root = Directory.GetParent(Path.GetDirectoryName(System.Reflection.Assembly.GetEntryAssembly().Location)).FullName;
-            dirInfo.TempDir = RuntimeInformation.IsOSPlatform(OSPlatform.Linux) ? "/tmp" : Path.GetDirectoryName(Path.GetTempPath());
-            dirInfo.AppInfoPath = Path.Combine(dirInfo.Root, "AppInfo.txt");
-            dirInfo.EdefterDirPath = Path.Combine(dirInfo.Root, "EDefter");
-            dirInfo.UpdateOperationDirPath = Path.Combine(dirInfo.TempDir, "EdefterUpdaterUpdaterOperations");
-            dirInfo.BackUpDestinationPath = Path.Combine(dirInfo.UpdateOperationDirPath, "BACKUP.rar");
-            dirInfo.PackagePath = Path.Combine(dirInfo.UpdateOperationDirPath, "PACKAGE.rar");
-            dirInfo.ServiceName = "e-DefterBildirim";
-            dirInfo.ExePath = Path.Combine(dirInfo.Root, "EDefterUpdaterUpdater", "EDefterUpdaterUpdater.exe");
+            dirInfo.TempDir = RuntimeInformation.IsOSPlatform(OSPlatform.Linux) ? Constants.LinuxTempPath : Path.GetDirectoryName(Path.GetTempPath());
+            dirInfo.AppInfoPath = Path.Combine(dirInfo.Root, Constants.DatabaseName);
+            dirInfo.EdefterDirPath = Path.Combine(dirInfo.Root, Constants.EdefterDirPath);
+            dirInfo.UpdateOperationDirPath = Path.Combine(dirInfo.TempDir, Constants.EdefterUpdaterOperationsDir);
+            dirInfo.BackUpDestinationPath = Path.Combine(dirInfo.UpdateOperationDirPath, Constants.BackUpDestinationPath);
+            dirInfo.PackagePath = Path.Combine(dirInfo.UpdateOperationDirPath, Constants.PackagePath);
+            dirInfo.ServiceName = Constants.EdefterServiceName;
+            dirInfo.ExePath = Path.Combine(dirInfo.Root, Constants.EDefterUpdaterUpdater, Constants.EDefterUpdaterUpdaterExe);
         }
 
-        private static void PopulateEDefterAppdirInfo(DirInfo dirInfo)
+        private static void PopulateEDefterAppDirInfo(DirInfo dirInfo)
         {
             dirInfo.Root = Directory.GetParent(Path.GetDirectoryName(System.Reflection.Assembly.GetEntryAssembly().Location)).FullName;
-            dirInfo.TempDir = RuntimeInformation.IsOSPlatform(OSPlatform.Linux) ? "/tmp" : Path.GetDirectoryName(Path.GetTempPath());
-            dirInfo.AppInfoPath = Path.Combine(dirInfo.Root, "AppInfo.txt");
-            dirInfo.EdefterAppDirPath = Path.Combine(dirInfo.Root, "EDefterApp");
-            dirInfo.UpdateOperationDirPath = Path.Combine(dirInfo.TempDir, "EdefterAppOperations");
-            dirInfo.BackUpDestinationPath = Path.Combine(dirInfo.UpdateOperationDirPath, "BACKUP.rar");
-            dirInfo.PackagePath = Path.Combine(dirInfo.UpdateOperationDirPath, "PACKAGE.rar");
+            dirInfo.TempDir = RuntimeInformation.IsOSPlatform(OSPlatform.Linux) ? Constants.LinuxTempPath : Path.GetDirectoryName(Path.GetTempPath());
+            dirInfo.AppInfoPath = Path.Combine(dirInfo.Root, Constants.DatabaseName);
+            dirInfo.EdefterAppDirPath = Path.Combine(dirInfo.Root, Constants.EdefterAppDirPath);
+            dirInfo.UpdateOperationDirPath = Path.Combine(dirInfo.TempDir, Constants.EdefterAppOperationsDir);
+            dirInfo.BackUpDestinationPath = Path.Combine(dirInfo.UpdateOperationDirPath, Constants.BackUpDestinationPath);
+            dirInfo.PackagePath = Path.Combine(dirInfo.UpdateOperationDirPath, Constants.PackagePath);
         }
 
         private static void UpdateEdefter(AppInfoDTO appInfoObj, DirInfo dirInfo)
         {
-            var serviceName = "e-DefterBildirim";
             var isUpdateSuccess = 0;
             FileInfo packageFileInfo = new FileInfo(dirInfo.PackagePath);
             FileInfo edefterFileInfo = new FileInfo(dirInfo.EdefterDirPath);
             try
             {
                 FileHelper.TakeBackup(dirInfo.EdefterDirPath, dirInfo.BackUpDestinationPath);
-                ServiceHelper.KillProcess("Edefter");
+                ServiceHelper.KillProcess(Constants.EdefterProcessName);
                 FileHelper.DownloadPacketFromUrl(appInfoObj.EdefterUrl, dirInfo.PackagePath);
                 FileHelper.ValidatePackage(dirInfo.PackagePath, appInfoObj.EdefterHash);
                 FileHelper.DeleteAllFilesExceptDb(dirInfo.EdefterDirPath);
                 FileHelper.ExtractPackage(packageFileInfo, edefterFileInfo);
-                ServiceHelper.StartService(serviceName, 10000);
+                ServiceHelper.StartService(dirInfo.ServiceName, 10000);
                 FileHelper.UpdateTxtFile(dirInfo.AppInfoPath, "IsEdefterUpdated");
                 isUpdateSuccess = 1;
                 pLogger.DEBUG("EDefter has been updated Successfully!");
@@ -120,7 +119,7 @@ namespace EDefterUpdater.Operations
             {
                 pLogger.DEBUG("Updating Edefter Failed");
                 pLogger.EXCEPTION(ex);
-                UpdateRollBack(dirInfo, serviceName);
+                UpdateRollBack(dirInfo, dirInfo.ServiceName);
             }
             finally
             {
@@ -130,23 +129,23 @@ namespace EDefterUpdater.Operations
 
         private static void DeleteEdefter(DirInfo dirInfo)
         {
-            ServiceHelper.KillProcess("Edefter");
+            ServiceHelper.KillProcess(Constants.EdefterProcessName);
             FileHelper.DeleteAllFiles(dirInfo.EdefterDirPath);
         }
 
         private static void UpdateEdefterApp(AppInfoDTO appInfoObj, DirInfo dirInfo)
         {
             FileInfo packageFileInfo = new FileInfo(dirInfo.PackagePath);
-            FileInfo edefterFileInfo = new FileInfo(dirInfo.EdefterAppDirPath);
+            FileInfo edefterAppFileInfo = new FileInfo(dirInfo.EdefterAppDirPath);
 
             int isUpdateSuccess = 0;
             try
             {
                 FileHelper.TakeBackup(dirInfo.EdefterAppDirPath, dirInfo.BackUpDestinationPath);
-                ServiceHelper.KillProcess("EDefterApp");
+                ServiceHelper.KillProcess(Constants.EdefterAppProcessName);
                 FileHelper.DownloadPacketFromUrl(appInfoObj.EdefterAppUrl, dirInfo.PackagePath);
                 FileHelper.DeleteAllFiles(dirInfo.EdefterAppDirPath);
-                FileHelper.ExtractPackage(packageFileInfo, edefterFileInfo);
+                FileHelper.ExtractPackage(packageFileInfo, edefterAppFileInfo);
                 FileHelper.UpdateTxtFile(dirInfo.AppInfoPath, "IsEdefterAppUpdated");
                 isUpdateSuccess = 1;
                 pLogger.DEBUG("EDefterApp has been updated Successfully!");
@@ -156,7 +155,7 @@ namespace EDefterUpdater.Operations
                 pLogger.DEBUG("Updating EdefterApp Failed");
                 pLogger.EXCEPTION(ex);
                 FileHelper.DeleteAllFiles(dirInfo.EdefterAppDirPath);
-                FileHelper.ExtractPackage(new FileInfo(dirInfo.BackUpDestinationPath), edefterFileInfo);
+                FileHelper.ExtractPackage(new FileInfo(dirInfo.BackUpDestinationPath), edefterAppFileInfo);
             }
             finally
             {
@@ -202,7 +201,7 @@ namespace EDefterUpdater.Operations
 
         private static bool CheckIfLastVersion(decimal appClientVersion, decimal appHostVersion, bool isUpdated)
         {
-            return appClientVersion >= appHostVersion && isUpdated ? true : false;
+            return appClientVersion >= appHostVersion && isUpdated;
         }
     }
 }

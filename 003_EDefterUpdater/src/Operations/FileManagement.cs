@@ -14,7 +14,7 @@ namespace EDefterUpdater.Operations
             File.WriteAllText(filePath, input);
         }
 
-        internal static void CreateDB(string path)
+        internal static void CreateAppInfo(string path)
         {
             var isFileExist = File.Exists(path);
             var isFileEmpty = isFileExist && new FileInfo(path).Length == 0;

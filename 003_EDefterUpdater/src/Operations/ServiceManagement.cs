@@ -18,7 +18,7 @@ namespace EDefterUpdater.Operations
 
             string result = pSender.HttpPostJson(edefterServiceUrl, methodName, JsonConvert.SerializeObject(request));
             ResponseGetAppInfo response = JsonConvert.DeserializeObject<ResponseGetAppInfo>(result);
-            pLogger.INFO($"CheckUser Response clear--> {JsonConvert.SerializeObject(response, Formatting.None)}");
+            pLogger.INFO($"{methodName} Response clear--> {JsonConvert.SerializeObject(response, Formatting.None)}");
             return response;
         }
 

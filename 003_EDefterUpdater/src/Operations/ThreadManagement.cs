@@ -1,21 +1,20 @@
-using EDefterUpdater.Operations;
 using RalraTec;
 using System;
 using System.Threading;
 
-namespace EDefter.Operations
+namespace EDefterUpdater.Operations
 {
     public class ThreadManagement
     {
         private static Timer CheckUpdateTimer { get; set; }
         public static void ExecuteUpdateAppThread()
         {
-            var time = TimeSpan.FromMinutes(pUtil.GetConfigInt("CheckUpdatehreadIntervalMinutes", 30));
-            pLogger.INFO($"CheckUpdate Thread Working Interval Time: {time}");
+            var interval = TimeSpan.FromMinutes(pUtil.GetConfigInt("CheckUpdatehreadIntervalMinutes", 30));
+            pLogger.INFO($"CheckUpdate Thread Working Interval Time: {interval}");
             CheckUpdateTimer = new Timer(e =>
             {
                 AppManagement.UpdateApp();
-            }, null, TimeSpan.Zero, time);
+            }, null, TimeSpan.Zero, interval);
         }
     }
 }
