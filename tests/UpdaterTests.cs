@@ -124,7 +124,7 @@ namespace EDefter.Tests
         [Fact]
         public void NewerUpdaterIsReplacedByTheUpdaterUpdater()
         {
-            Package("EdefterUpdater-3.0.zip", Path.Combine(Repository, "003_EDefterUpdater/bin/Debug/net10.0"));
+            Package("EdefterUpdater-3.0.zip", Path.Combine(Repository, "EDefterUpdater/bin/Debug/net10.0"));
 
             UpdateAppThroughTheUpdaterUpdater();
 

@@ -12,7 +12,7 @@ mkdir -p "$packages"
 
 dotnet publish "$here/../../EDefter" -o "$work/Edefter" --nologo -v q
 rm -f "$work/Edefter/EDefter.db"
-dotnet publish "$here/../../003_EDefterUpdater" -o "$work/EdefterUpdater" --nologo -v q
+dotnet publish "$here/../../EDefterUpdater" -o "$work/EdefterUpdater" --nologo -v q
 for app in Edefter EdefterUpdater; do
   (cd "$work/$app" && python3 -m zipfile -c "$packages/$app-$version.zip" *)
 done
