@@ -25,18 +25,18 @@ namespace EdefterUpdaterShared.Helper
 
             // Dashes are stripped so the id is one continuous hex-like string; a null result from
             // the DLL passes through to the check below.
-            string mBoardId = GetMBId()?.Replace("-", "");
+            string motherBoardId = GetMBId()?.Replace("-", "");
 
-            pLogger.INFO($"MotherBoard is equal to: {mBoardId}");
+            pLogger.INFO($"MotherBoard is equal to: {motherBoardId}");
 
             // An id containing a long run of zeros is treated as unreadable, so callers get an
             // exception rather than a placeholder id.
-            if (string.IsNullOrEmpty(mBoardId) || mBoardId.Contains("000000000000000000000000"))
+            if (string.IsNullOrEmpty(motherBoardId) || motherBoardId.Contains("000000000000000000000000"))
             {
                 throw new Exception("problem when taking MotherBoardId");
             }
 
-            return mBoardId;
+            return motherBoardId;
         }
     }
 }

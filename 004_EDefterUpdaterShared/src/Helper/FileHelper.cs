@@ -99,9 +99,9 @@ namespace EdefterUpdaterShared.Helper
         /// <summary>
         /// DELETES ALL FILES IN THE DIRECTORY
         /// </summary>
-        public static void DeleteAllFiles(string edefterUpdaterDirPath)
+        public static void DeleteAllFiles(string dirPath)
         {
-            var directory = new DirectoryInfo(edefterUpdaterDirPath);
+            var directory = new DirectoryInfo(dirPath);
 
             foreach (var file in directory.EnumerateFiles())
             {
@@ -114,15 +114,15 @@ namespace EdefterUpdaterShared.Helper
                 directoryInfo.Delete(true);
             }
 
-            pLogger.DEBUG($"All Files in {edefterUpdaterDirPath}  deleted successfully");
+            pLogger.DEBUG($"All Files in {dirPath}  deleted successfully");
         }
 
         /// <summary>
         /// DELETES ALL FILES EXCEPT DB FILE 
         /// </summary>
-        public static void DeleteAllFilesExceptDb(string edefterUpdaterDirPath)
+        public static void DeleteAllFilesExceptDb(string dirPath)
         {
-            var directory = new DirectoryInfo(edefterUpdaterDirPath);
+            var directory = new DirectoryInfo(dirPath);
 
             foreach (var file in directory.EnumerateFiles())
             {
@@ -140,7 +140,7 @@ namespace EdefterUpdaterShared.Helper
                 directoryInfo.Delete(true);
             }
 
-            pLogger.DEBUG($"All Files of {edefterUpdaterDirPath} deleted successfully");
+            pLogger.DEBUG($"All Files of {dirPath} deleted successfully");
         }
 
         /// <summary>
@@ -162,11 +162,11 @@ namespace EdefterUpdaterShared.Helper
         /// <summary>
         /// GETS PACKAGE AND DECIDE VALIDATION 
         /// </summary>
-        public static void ValidatePackage(string filePath, string edefterUpdaterHash)
+        public static void ValidatePackage(string filePath, string expectedHash)
         {
             // The comparison ignores case, so an expected hash in either upper or lower hex
             // matches.
-            if (!CalculateFileHash(filePath).Equals(edefterUpdaterHash, StringComparison.CurrentCultureIgnoreCase))
+            if (!CalculateFileHash(filePath).Equals(expectedHash, StringComparison.CurrentCultureIgnoreCase))
             {
                 throw new Exception("Package HASH is not valid!");
             }
