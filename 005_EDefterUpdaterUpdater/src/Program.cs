@@ -1,3 +1,4 @@
+using EDefterUpdaterShared;
 using EDefterUpdaterShared.DTO;
 using EdefterUpdaterShared.Helper;
 using EDefterUpdaterUpdater.DTO;
@@ -36,19 +37,19 @@ namespace EDefterUpdaterUpdater
         {
             pLogger.DEBUG("EDefterUpdaterUpdater started running at: " + DateTime.Now.ToString("dd:MM:yyyy HH:mm:ss"));
             DirInfo dirInfo = new DirInfo();
-            dirInfo.ServiceName = "e-DefterUpdater";
+            dirInfo.ServiceName = Constants.EdefterUpdaterServiceName;
             dirInfo.Root = Directory.GetParent(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location)).FullName;
-            dirInfo.TempDir = RuntimeInformation.IsOSPlatform(OSPlatform.Linux)? "/tmp": Path.GetDirectoryName(Path.GetTempPath());
-            dirInfo.AppInfoPath = Path.Combine(dirInfo.Root,"AppInfo.txt");
-            dirInfo.EdefterUpdaterDirPath = Path.Combine(dirInfo.Root,"EDefterUpdater");
-            dirInfo.EdefterDirPath = Path.Combine(dirInfo.Root, "EDefter");
-            dirInfo.UpdateOperationDirPath = Path.Combine(dirInfo.TempDir, "EdefterUpdaterUpdaterOperations");
-            dirInfo.BackUpDestinationPath = Path.Combine(dirInfo.UpdateOperationDirPath, "BACKUP.rar");
-            dirInfo.PackagePath = Path.Combine(dirInfo.UpdateOperationDirPath, "PACKAGE.rar");
+            dirInfo.TempDir = RuntimeInformation.IsOSPlatform(OSPlatform.Linux)? Constants.LinuxTempPath: Path.GetDirectoryName(Path.GetTempPath());
+            dirInfo.AppInfoPath = Path.Combine(dirInfo.Root,Constants.DatabaseName);
+            dirInfo.EdefterUpdaterDirPath = Path.Combine(dirInfo.Root,Constants.EDefterUpdaterDirPath);
+            dirInfo.EdefterDirPath = Path.Combine(dirInfo.Root, Constants.EdefterDirPath);
+            dirInfo.UpdateOperationDirPath = Path.Combine(dirInfo.TempDir, Constants.EdefterUpdaterUpdaterOperationsDir);
+            dirInfo.BackUpDestinationPath = Path.Combine(dirInfo.UpdateOperationDirPath, Constants.BackUpDestinationPath);
+            dirInfo.PackagePath = Path.Combine(dirInfo.UpdateOperationDirPath, Constants.PackagePath);
             Directory.CreateDirectory(dirInfo.UpdateOperationDirPath);
 
             FileInfo package = new FileInfo(dirInfo.PackagePath);
-            FileInfo edefterUpdaterDirToBackUp = new FileInfo(dirInfo.EdefterUpdaterDirPath);
+            FileInfo edefterUpdaterDir = new FileInfo(dirInfo.EdefterUpdaterDirPath);
             int updateStatus = 0;
             AppInfoDTO appInfo = new AppInfoDTO();
 
@@ -58,7 +59,7 @@ namespace EDefterUpdaterUpdater
 
                 appInfo = FileManagement.GetAppInfo(dirInfo.AppInfoPath);
 
-                ServiceHelper.KillProcess("EDefterUpdater");
+                ServiceHelper.KillProcess(Constants.EdefterUpdaterProcessName);
 
                 FileHelper.DownloadPacketFromUrl(appInfo.EdefterUpdaterUrl,dirInfo.PackagePath);
 
@@ -66,7 +67,7 @@ namespace EDefterUpdaterUpdater
 
                 FileHelper.DeleteAllFiles(dirInfo.EdefterUpdaterDirPath);
 
-                FileHelper.ExtractPackage(package, edefterUpdaterDirToBackUp);
+                FileHelper.ExtractPackage(package, edefterUpdaterDir);
 
                 FileHelper.UpdateTxtFile(dirInfo.AppInfoPath, "IsEdefterUpdaterUpdated");
 
@@ -80,7 +81,7 @@ namespace EDefterUpdaterUpdater
                 pLogger.DEBUG("Updating EdefterUpdater Failed");
                 pLogger.EXCEPTION(e);
                 FileHelper.DeleteAllFiles(dirInfo.EdefterUpdaterDirPath);
-                FileHelper.ExtractPackage(new FileInfo(dirInfo.BackUpDestinationPath), edefterUpdaterDirToBackUp);
+                FileHelper.ExtractPackage(new FileInfo(dirInfo.BackUpDestinationPath), edefterUpdaterDir);
                 ServiceHelper.StartService(dirInfo.ServiceName, 10000);
             }
             finally
@@ -91,8 +92,8 @@ namespace EDefterUpdaterUpdater
 
         static void DeleteEdefter(DirInfo dirInfo)
         {
-            ServiceHelper.KillProcess("Edefter");
+            ServiceHelper.KillProcess(Constants.EdefterProcessName);
             FileHelper.DeleteAllFiles(dirInfo.EdefterDirPath);
         }
-}
+    }
 }

@@ -3,7 +3,6 @@ using EDefterUpdaterUpdater.Request;
 using EDefterUpdaterUpdater.Response;
 using Newtonsoft.Json;
 using RalraTec;
-using pL = RalraTec.pLogger;
 
 namespace EDefterUpdaterUpdater.Operations
 {
@@ -18,12 +17,12 @@ namespace EDefterUpdaterUpdater.Operations
                 Application = app,
                 AppVersion = appVersion
             };
-            string URL = pUtil.GetConfigStr("EDEFTER_API_SWTICH_URL", "");
-            string API = "AddUpdateNotification";
-            pL.INFO(API + " Request clear--> " + JsonConvert.SerializeObject(request, Formatting.None));
+            string url = pUtil.GetConfigStr("EDEFTER_API_SWTICH_URL", "");
+            string methodName = "AddUpdateNotification";
+            pLogger.INFO(methodName + " Request clear--> " + JsonConvert.SerializeObject(request, Formatting.None));
             //Response from api
-            ResponseAddUpdateNotification response = JsonConvert.DeserializeObject<ResponseAddUpdateNotification>(pSender.HttpPostJson(URL, API, JsonConvert.SerializeObject(request)));
-            pL.INFO(API + " Response clear--> " + JsonConvert.SerializeObject(response, Formatting.None));
+            ResponseAddUpdateNotification response = JsonConvert.DeserializeObject<ResponseAddUpdateNotification>(pSender.HttpPostJson(url, methodName, JsonConvert.SerializeObject(request)));
+            pLogger.INFO(methodName + " Response clear--> " + JsonConvert.SerializeObject(response, Formatting.None));
             return response;
         }
     }
