@@ -9,7 +9,7 @@ here=$(cd "$(dirname "$0")" && pwd)
 
 dotnet publish "$here/EDefter" -o "$root/EDefter" --nologo -v q
 dotnet publish "$here/EDefterUpdater" -o "$root/EDefterUpdater" --nologo -v q
-dotnet publish "$here/005_EDefterUpdaterUpdater" -o "$root/EDefterUpdaterUpdater" --nologo -v q
+dotnet publish "$here/EDefterUpdaterUpdater" -o "$root/EDefterUpdaterUpdater" --nologo -v q
 cp "$root/EDefterUpdaterUpdater/EDefterUpdaterUpdater" "$root/EDefterUpdaterUpdater/EDefterUpdaterUpdater.exe"
 [ -f "$root/EDefter/EDefter.db" ] || sqlite3 "$root/EDefter/EDefter.db" < "$here/EDefter/EDefter.sql"
 mkdir -p "$root/EDefterApp" "$root/Validation"

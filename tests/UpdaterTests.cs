@@ -101,7 +101,7 @@ namespace EDefter.Tests
             if (Directory.Exists(updaterUpdater))
                 Directory.Delete(updaterUpdater, true);
             Directory.CreateDirectory(updaterUpdater);
-            foreach (var file in Directory.GetFiles(Path.Combine(Repository, "005_EDefterUpdaterUpdater/bin/Debug/net10.0")))
+            foreach (var file in Directory.GetFiles(Path.Combine(Repository, "EDefterUpdaterUpdater/bin/Debug/net10.0")))
                 File.Copy(file, Path.Combine(updaterUpdater, Path.GetFileName(file)));
             File.Copy(Path.Combine(updaterUpdater, "EDefterUpdaterUpdater"), Path.Combine(updaterUpdater, "EDefterUpdaterUpdater.exe"));
             var before = Store.UpdateNotifications.Count;
