@@ -27,8 +27,7 @@ namespace Elrotix.Core.Encryption
         {
             if (hex.Length > 2 || hex.Length <= 0)
                 throw new ArgumentException("hex must be 1 or 2 characters in length");
-            var newByte = byte.Parse(hex, System.Globalization.NumberStyles.HexNumber);
-            return newByte;
+            return byte.Parse(hex, NumberStyles.HexNumber);
         }
 
         public static byte[] HexToBytes(this string hexString)
@@ -40,13 +39,13 @@ namespace Elrotix.Core.Encryption
             if (length % 2 == 1)
                 return null;
 
-            int length2 = length / 2;
-            byte[] array = new byte[length2];
+            int byteCount = length / 2;
+            byte[] array = new byte[byteCount];
             try
             {
-                for (int i = 0; i != length2; i++)
+                for (int i = 0; i != byteCount; i++)
                 {
-                    array[i] = (byte)int.Parse(hexString.Substring(i * 2, 2), System.Globalization.NumberStyles.HexNumber);
+                    array[i] = (byte)int.Parse(hexString.Substring(i * 2, 2), NumberStyles.HexNumber);
                 }
             }
             catch (Exception)
@@ -59,21 +58,21 @@ namespace Elrotix.Core.Encryption
         public static string BytesToString(this byte[] bytes)
         {
             string str = "";
-            foreach (byte b1 in bytes)
-                str += b1.ToString("x2");
+            foreach (byte b in bytes)
+                str += b.ToString("x2");
 
             return str.ToUpper();
         }
 
-        public static string ManagementObjectSearch(string TableName, string MethodName)
+        public static string ManagementObjectSearch(string tableName, string propertyName)
         {
-            using ManagementObjectSearcher Searcher = new ManagementObjectSearcher("Select * from Win32_" + TableName);
-            using ManagementObjectCollection Results = Searcher.Get();
-            foreach (ManagementObject mb in Results)
+            using ManagementObjectSearcher searcher = new ManagementObjectSearcher("Select * from Win32_" + tableName);
+            using ManagementObjectCollection results = searcher.Get();
+            foreach (ManagementObject managementObject in results)
             {
                 try
                 {
-                    return mb[MethodName].ToString();
+                    return managementObject[propertyName].ToString();
                 }
                 catch (Exception)
                 {
@@ -83,14 +82,14 @@ namespace Elrotix.Core.Encryption
             return "";
         }
 
-        public static string SHA256_UTF8(this string inputAscii)
+        public static string SHA256_UTF8(this string input)
         {
             string res;
             try
             {
                 SHA256Managed crypt = new SHA256Managed();
 
-                byte[] data = Encoding.UTF8.GetBytes(inputAscii);
+                byte[] data = Encoding.UTF8.GetBytes(input);
                 byte[] crypto = crypt.ComputeHash(data, 0, data.Length);
                 res = crypto.BytesToString();
             }

@@ -16,7 +16,7 @@ namespace Elrotix.Core.Encryption.AES
 
         public string GetAESKey()
         {
-            string result = string.Format("\n{0}\n{1}\n{2}\n{3}\n{4}\n{5}\n{6}"
+            string keySource = string.Format("\n{0}\n{1}\n{2}\n{3}\n{4}\n{5}\n{6}"
 , Extensions.ManagementObjectSearch("Processor", "ProcessorId")
 , Extensions.ManagementObjectSearch("BaseBoard", "Product")
 , Extensions.ManagementObjectSearch("DiskDrive", "Manufacturer")
@@ -25,8 +25,7 @@ namespace Elrotix.Core.Encryption.AES
 , Extensions.ManagementObjectSearch("BIOS", "SerialNumber")
 , DateTime.Now.ToString("yyyyMMddHHmmss"));
 
-            result = Extensions.SHA256_UTF8(result);
-            return result;
+            return Extensions.SHA256_UTF8(keySource);
         }
     }
 }

@@ -34,18 +34,18 @@ namespace Elrotix.Core.Encryption.AES
             aesEncryption.Key = key.HexToBytes();
             aesEncryption.Mode = cipherMode;
 
-            int package = sourceBytes.Length % 16;
-            int packageSize = 0;
-            if (package != 0)
+            int remainder = sourceBytes.Length % 16;
+            int blockCount = 0;
+            if (remainder != 0)
             {
-                packageSize = (sourceBytes.Length / 16) + 1;
+                blockCount = (sourceBytes.Length / 16) + 1;
             }
             else
             {
-                packageSize = (sourceBytes.Length / 16);
+                blockCount = (sourceBytes.Length / 16);
             }
 
-            byte[] sourceBytesNew = new byte[packageSize * 16];
+            byte[] sourceBytesNew = new byte[blockCount * 16];
 
             for (int i = 0; i < sourceBytesNew.Length; i++)
             {
@@ -94,21 +94,21 @@ namespace Elrotix.Core.Encryption.AES
             aesEncryption.Mode = cipherMode;
 
             MemoryStream memoryStream = new MemoryStream(sourceBytes);
-            CryptoStream cryptoStreamDecrypto = new CryptoStream(memoryStream, aesEncryption.CreateDecryptor(), CryptoStreamMode.Read);
+            CryptoStream cryptoStream = new CryptoStream(memoryStream, aesEncryption.CreateDecryptor(), CryptoStreamMode.Read);
 
             byte[] buffer = new byte[1048576];  //buffer size need not be equal to stream size
 
             int left = destBytes.Length, position = 0;
             while (left > 0)
             {
-                int size = cryptoStreamDecrypto.Read(destBytes, position, left > buffer.Length ? buffer.Length : left);
+                int size = cryptoStream.Read(destBytes, position, left > buffer.Length ? buffer.Length : left);
                 if (size == 0)
                     break;
                 position += size;
                 left -= size;
             }
 
-            cryptoStreamDecrypto.Close();
+            cryptoStream.Close();
 
             using (FileStream fileStream = new FileStream(destFileInfo.FullName, FileMode.Create, FileAccess.Write))
             {

@@ -20,11 +20,11 @@ namespace Elrotix.Core.Encryption.RSA
             RSAResult result = new RSAResult();
 
             int code = 0;
-            int Bits = 2048;
+            int bits = 2048;
 
             try
             {
-                RalraTec.scRsa.CPlusPlusRsaKeyGen(Bits, result.sbModulus, result.sbExponent, result.sbPriExponent, result.sbPrimeP, result.sbPrimeQ, result.sbDP, result.sbDQ, result.sbQP, ref code, result.sbRetDesc);
+                RalraTec.scRsa.CPlusPlusRsaKeyGen(bits, result.sbModulus, result.sbExponent, result.sbPriExponent, result.sbPrimeP, result.sbPrimeQ, result.sbDP, result.sbDQ, result.sbQP, ref code, result.sbRetDesc);
                 if (code != 0)
                 {
                     throw new Exception(result.sbRetDesc.ToString());

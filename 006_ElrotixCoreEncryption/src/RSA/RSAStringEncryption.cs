@@ -14,17 +14,16 @@ namespace Elrotix.Core.Encryption.RSA
         public StringBuilder output;
         private RSAResult rsaResult;
 
-        public RSAStringEncryption(string sourceText, RSAResult response)
+        public RSAStringEncryption(string sourceText, RSAResult rsaResult)
         {
             this.sourceText = new StringBuilder(sourceText);
-            this.rsaResult = response;
+            this.rsaResult = rsaResult;
         }
 
         public override bool Encrypt()
         {
             int nMode = MODE_RSA_ENCRYPT; //암호화
             int code = 0;
-            var rsaResult = this.rsaResult;
             StringBuilder result = new StringBuilder(1000 * 10);
 
             try
@@ -43,7 +42,6 @@ namespace Elrotix.Core.Encryption.RSA
         {
             int nMode = MODE_RSA_DECRYPT; //복호화 모드
             int code = 0;
-            var rsaResult = this.rsaResult;
             StringBuilder result = new StringBuilder(1000 * 10);
 
             try
@@ -62,7 +60,6 @@ namespace Elrotix.Core.Encryption.RSA
         {
             int nMode = MODE_RSA_SIGN;
             int code = 0;
-            var rsaResult = this.rsaResult;
             StringBuilder result = new StringBuilder(1000 * 10);
 
             try
@@ -81,7 +78,6 @@ namespace Elrotix.Core.Encryption.RSA
         {
             int nMode = MODE_RSA_DESIGN;
             int code = 0;
-            var rsaResult = this.rsaResult;
             StringBuilder result = new StringBuilder(1000 * 10);
 
             try
