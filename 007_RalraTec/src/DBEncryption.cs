@@ -4,18 +4,14 @@ namespace RalraTec
     {
         static string EncKey = "<DB_ENCRYPTION_KEY>";
 
-        public static string DecryptData(string EncData)
+        public static string DecryptData(string encData)
         {
-            string outData = "";
-            outData = pConvertor.aesDecrypt(EncData, EncKey);
-            return outData;
+            return pConvertor.aesDecrypt(encData, EncKey);
         }
 
-        public static string EncryptData(string ClearData)
+        public static string EncryptData(string clearData)
         {
-            string outData = "";
-            outData = pConvertor.aesEncrypt(ClearData, EncKey);
-            return outData;
+            return pConvertor.aesEncrypt(clearData, EncKey);
         }
     }
 }

@@ -7,18 +7,18 @@ namespace RalraTec
     public static class HashMechanism
     {
 
-        public static bool IsHashValid<T>(this T obj, Func<T, bool> RandomNumberExists = null, HASH_TYPES type = HASH_TYPES.SHA512) where T : IHashable
+        public static bool IsHashValid<T>(this T obj, Func<T, bool> randomNumberExists = null, HASH_TYPES type = HASH_TYPES.SHA512) where T : IHashable
         {
             var hashedHash = obj.Hash;
             obj.Hash = "";
 
-            string jsonStr = JsonConvert.SerializeObject(obj, Newtonsoft.Json.Formatting.None);
+            string jsonStr = JsonConvert.SerializeObject(obj, Formatting.None);
             var hashCalcVal = ControlHash(jsonStr, hashedHash, type);
 
             obj.Hash = hashedHash;
-            if (hashCalcVal == true && RandomNumberExists != null)
+            if (hashCalcVal && randomNumberExists != null)
             {
-                return RandomNumberExists(obj);
+                return randomNumberExists(obj);
             }
             else
                 return hashCalcVal;
@@ -53,7 +53,7 @@ namespace RalraTec
             var guid = Guid.NewGuid();
             obj.RandomNumber = guid.ToString();
             obj.Hash = "";
-            var jsonStr = JsonConvert.SerializeObject(obj, Newtonsoft.Json.Formatting.None);
+            var jsonStr = JsonConvert.SerializeObject(obj, Formatting.None);
             obj.Hash = pConvertor.CalculateHash(jsonStr, type);
 
         }

@@ -185,27 +185,26 @@ namespace RalraTec
         {
             try
             {
-                    /* Thread Create */
-                    pLogger iLogger = new pLogger();
-                    Thread tLogger = null;
-                    // The logging thread is a foreground thread, so it keeps the process alive
-                    // until its loop ends.
-                    tLogger = new Thread(new ThreadStart(iLogger.__Logger));
-                    tLogger.Start();
-                    /* wait for log thread */
-                    Thread.Sleep(50);
+                /* Thread Create */
+                pLogger iLogger = new pLogger();
+                // The logging thread is a foreground thread, so it keeps the process alive
+                // until its loop ends.
+                Thread tLogger = new Thread(new ThreadStart(iLogger.__Logger));
+                tLogger.Start();
+                /* wait for log thread */
+                Thread.Sleep(50);
 
-                    /* Log Trace */
-                    if (ConfigurationManager.AppSettings["ACTIVE_LOG_INF"] == "1")
-                        pLogger.gActiveLogINF = true;
+                /* Log Trace */
+                if (ConfigurationManager.AppSettings["ACTIVE_LOG_INF"] == "1")
+                    pLogger.gActiveLogINF = true;
 
-                    /* Log Debug */
-                    if (ConfigurationManager.AppSettings["ACTIVE_LOG_DBG"] == "1")
-                        pLogger.gActiveLogDBG = true;
+                /* Log Debug */
+                if (ConfigurationManager.AppSettings["ACTIVE_LOG_DBG"] == "1")
+                    pLogger.gActiveLogDBG = true;
 
-                    // The log flags are only ever set to true here and are left as they are when
-                    // the setting is missing or not "1".
-                    return RESP.P_OKK;
+                // The log flags are only ever set to true here and are left as they are when
+                // the setting is missing or not "1".
+                return RESP.P_OKK;
             }
             catch (Exception ex)
             {

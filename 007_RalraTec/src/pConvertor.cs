@@ -61,18 +61,14 @@ namespace RalraTec
             return Hash;
         }
 
-        public static string DecryptData(string EncData)
+        public static string DecryptData(string encData)
         {
-            string retVal = "";
-            retVal = aesDecrypt(EncData, pUtil.GetConfigStr("ClientKey", ""));
-            return retVal;
+            return aesDecrypt(encData, pUtil.GetConfigStr("ClientKey", ""));
         }
 
-        public static string EncryptData(string ClearData)
+        public static string EncryptData(string clearData)
         {
-            string retVal = "";
-            retVal = aesEncrypt(ClearData, pUtil.GetConfigStr("ClientKey", ""));
-            return retVal;
+            return aesEncrypt(clearData, pUtil.GetConfigStr("ClientKey", ""));
         }
 
         public static string aesDecrypt(string input, string keyStr)
@@ -83,7 +79,7 @@ namespace RalraTec
 
             byte[] iv =  HexStringToByteArray(ivStr);
             byte[] key = HexStringToByteArray(keyStr);
-            byte[] e_test = HexStringToByteArray(input);
+            byte[] inputBytes = HexStringToByteArray(input);
 
             aes.Padding = PaddingMode.PKCS7;
             aes.Mode = CipherMode.CBC;
@@ -95,10 +91,9 @@ namespace RalraTec
 
             ICryptoTransform transform = aes.CreateDecryptor(aes.Key, aes.IV);
 
-            byte[] test0 = transform.TransformFinalBlock(e_test, 0, e_test.Length);
+            byte[] outputBytes = transform.TransformFinalBlock(inputBytes, 0, inputBytes.Length);
 
-            string test1 = DataToString(test0);
-            return test1;
+            return DataToString(outputBytes);
         }
 
         public static string StrToHex(string piAsciiString)
@@ -138,7 +133,7 @@ namespace RalraTec
 
             byte[] iv = HexStringToByteArray(ivStr);
             byte[] key = HexStringToByteArray(keyStr);
-            byte[] e_test = HexStringToByteArray(input);
+            byte[] inputBytes = HexStringToByteArray(input);
 
             aes.Padding = PaddingMode.PKCS7;
             aes.Mode = CipherMode.CBC;
@@ -150,10 +145,10 @@ namespace RalraTec
 
             ICryptoTransform transform = aes.CreateEncryptor(aes.Key, aes.IV);
 
-            byte[] test0 = transform.TransformFinalBlock(e_test, 0, e_test.Length);
+            byte[] outputBytes = transform.TransformFinalBlock(inputBytes, 0, inputBytes.Length);
 
 
-            return ByteArrayToHexString(test0);
+            return ByteArrayToHexString(outputBytes);
         }
 
         public static string aesEncrypt(string input, string keyStr)
@@ -164,7 +159,7 @@ namespace RalraTec
 
             byte[] iv = HexStringToByteArray(ivStr);
             byte[] key = HexStringToByteArray(keyStr);
-            byte[] e_test = HexStringToByteArray(input);
+            byte[] inputBytes = HexStringToByteArray(input);
 
             aes.Padding = PaddingMode.PKCS7;
             aes.Mode = CipherMode.CBC;
@@ -176,10 +171,10 @@ namespace RalraTec
 
             ICryptoTransform transform = aes.CreateEncryptor(aes.Key, aes.IV);
 
-            byte[] test0 = transform.TransformFinalBlock(e_test, 0, e_test.Length);
+            byte[] outputBytes = transform.TransformFinalBlock(inputBytes, 0, inputBytes.Length);
 
 
-            return ByteArrayToHexString(test0);
+            return ByteArrayToHexString(outputBytes);
         }
 
         public static string HexToAscii(string piHexString)

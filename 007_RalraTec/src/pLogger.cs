@@ -140,27 +140,27 @@ namespace RalraTec {
         /// text and removes both entries.
         /// </summary>
         public static Dictionary<int, string /* console, logfile first */> REMOVE(Log.LogType tLogType) {
-            string a = "";
+            string removed = "";
             int iThrId = Thread.CurrentThread.ManagedThreadId;
-            Dictionary<int, string> frac = new Dictionary<int, string>();
+            Dictionary<int, string> removedText = new Dictionary<int, string>();
             try {
                 lock (LogQueueLock) {
-                    if (!frac.ContainsKey(iThrId)) frac.Add(iThrId, "");
+                    if (!removedText.ContainsKey(iThrId)) removedText.Add(iThrId, "");
                     if (tLogType == Log.LogType.CONSOLE) {
                         // This throws if the thread has no console entry. The catch then returns
                         // the map holding an empty string for that thread.
-                        frac[iThrId] = DictionaryConsole[iThrId];
+                        removedText[iThrId] = DictionaryConsole[iThrId];
                         DictionaryConsole[iThrId] = "";  // Clear thread logs
                     } else if (tLogType == Log.LogType.FILE) {
-                        frac[iThrId] = DictionaryThread[iThrId];
-                        DictionaryThread.TryRemove (iThrId, out a);
-                        frac[iThrId] += DictionaryLogFile[iThrId];
-                        DictionaryLogFile.TryRemove(iThrId, out a);
+                        removedText[iThrId] = DictionaryThread[iThrId];
+                        DictionaryThread.TryRemove (iThrId, out removed);
+                        removedText[iThrId] += DictionaryLogFile[iThrId];
+                        DictionaryLogFile.TryRemove(iThrId, out removed);
                     } else {
                     }
                 }
             } catch(Exception e) { Console.WriteLine("[REMOVE] Exception: " + e.Message); }
-            return frac;
+            return removedText;
         }
 
         /// <summary>
